@@ -41,3 +41,16 @@ namespace SipGsmServiceLib
         SIPEVENT_ERROR = 2
     }
 }
+
+namespace SipGsmServiceLib
+{
+    /// <summary>
+    /// Explicit numbers match those passed through OnGateStateChangedDelegate.
+    /// </summary>
+    public enum EGateEvent : int
+    {
+        GATE_STARTED = 0,
+        GATE_STOPPED = 1,
+        GATE_ERROR = 2
+    }
+}

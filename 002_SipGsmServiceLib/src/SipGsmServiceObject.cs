@@ -8,7 +8,6 @@ using System.Management;
 using SipGsmServiceLib.Objects;
 using SipGsmServiceLib.Other;
 using SipGsmServiceLib.Remoting;
-using SipGsmServiceLib.Interface;
 
 using SipGsmServiceLib.Activation;
 using SipGsmServiceLib.Activation.Classes;
