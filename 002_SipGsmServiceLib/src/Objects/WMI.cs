@@ -14,7 +14,7 @@ namespace SipGsmServiceLib.Objects {
         /// <summary>
         /// Reads one source, chosen by hwbase 1 to 6. index picks the n-th qualifying CPU (source
         /// 2) or PCI adapter (source 5); every other source accepts only index 0. An unknown
-        /// hwbase, or an exception, returns the hash of empty input. A source that yields nothing
+        /// hwbase, or an exception, returns the hash of empty input at index 0 and "" after it. A source that yields nothing
         /// returns "".
         /// </summary>
         public static string GetHWCodeSimple(int hwbase, int index) {
@@ -237,9 +237,10 @@ namespace SipGsmServiceLib.Objects {
             }
             catch { /* NO-NOP */ }
 
-            // Reached when the switch matches no case or when any WMI call throws.
+            // Reached when the switch matches no case or when any WMI call throws. The hash of
+            // empty input stands for index 0 only, so a caller walking the indexes reaches "".
             hwbase= 0;
-            return Crypt.GetMD5_ASCII("");
+            return index > 0 ? "" : Crypt.GetMD5_ASCII("");
         }
 
         /// <summary>
