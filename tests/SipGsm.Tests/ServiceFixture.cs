@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
+using System.Collections.Generic;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -54,6 +55,55 @@ namespace SipGsm.Tests
 			{
 				return false;
 			}
+		}
+	}
+}
+
+namespace SipGsm.Tests
+{
+	using SipGsmServiceLib;
+	using SipGsmServiceLib.Other;
+	using SipGsmServiceLib.Remoting;
+
+	/// <summary>
+	/// The service started in-process, from a clean Cfg/, with a manager connection.
+	/// </summary>
+	public sealed class RunningService : IDisposable
+	{
+		public const string Modem1 = "USB\\VID_12D1&PID_1001\\1;351234567890123;E173;MTS;+79001234567;21;1";
+		public const string Modem2 = "USB\\VID_12D1&PID_1001\\2;351234567890124;E1550;Beeline;;15;0";
+
+		public readonly RemoteService Remote = new RemoteService();
+
+		public RunningService(params string[] modems)
+		{
+			CleanConfigs();
+			Modems.Write(modems);
+			SipGsmServiceObject.StartService();
+			Assert.True(Modems.WaitFor(() => Modems.PortOpen(CommonSettings.ServerPort)));
+			Assert.True(Remote.ConnectToService());
+		}
+
+		public static void CleanConfigs()
+		{
+			if (Directory.Exists(CommonSettings.BaseCfgDir))
+			{
+				Directory.Delete(CommonSettings.BaseCfgDir, true);
+			}
+			Directory.CreateDirectory(CommonSettings.BaseCfgDir);
+		}
+
+		public SipGsmGate[] WaitForGates(Func<SipGsmGate[], bool> condition)
+		{
+			SipGsmGate[] gates = null;
+			Assert.True(Modems.WaitFor(() => Remote.GetGates(out gates) && condition(gates)));
+			return gates;
+		}
+
+		public void Dispose()
+		{
+			SipGsmServiceObject.StopService();
+			Remote.Disconnect();
 		}
 	}
 }
