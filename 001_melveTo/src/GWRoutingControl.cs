@@ -60,10 +60,17 @@ namespace melveTo
 		}
 		#endregion
 		
-		public GWRoutingControl()
+		public GWRoutingControl() : this(Lang.HTML_Routing)
+		{
+		}
+
+		/// <summary>
+		/// The same page with another text.
+		/// </summary>
+		public GWRoutingControl(string html)
 		{
 			InitializeComponent();
-			lbl.Text = Lang.HTML_Routing;
+			lbl.Text = html;
 
 			this.Resize += new EventHandler(GWRecordControl_Resize);
 			lbl.Resize += new EventHandler(lbl_Resize);
@@ -90,6 +97,26 @@ namespace melveTo
 			// The label sets its own height, so the control follows it and keeps the label's top
 			// offset above and below. A 287 px label at top 20 gives 327.
 			this.Height = lbl.Height + lbl.Top*2;
+		}
+	}
+
+	/// <summary>
+	/// The IVR page's text.
+	/// </summary>
+	public class GWIVRControl : GWRoutingControl
+	{
+		public GWIVRControl() : base(Lang.HTML_IVR)
+		{
+		}
+	}
+
+	/// <summary>
+	/// The statistics page's text.
+	/// </summary>
+	public class GWStatControl : GWRoutingControl
+	{
+		public GWStatControl() : base(Lang.HTML_Stat)
+		{
 		}
 	}
 }

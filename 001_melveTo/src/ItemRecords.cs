@@ -15,14 +15,24 @@ namespace melveTo
 		GWTopBar gTopBar = new GWTopBar();
 		GWBottomBar gBtmBar = new GWBottomBar();
 		GWScroll gScrollBar = new GWScroll();
-		GWRecordControl control = new GWRecordControl();
+		Control control;
+		string title;
 
 		Font gFontTitle = new Font("Tahoma", 20, FontStyle.Regular, GraphicsUnit.Pixel);
 		SolidBrush gBrushTitleFore = new SolidBrush(Color.FromArgb(77, 85, 88));
 		SolidBrush gBrushTitleBack = new SolidBrush(Color.FromArgb(243, 246, 244));
 
-		public ItemRecords()
+		public ItemRecords() : this(Lang.MenuRecordingFull, new GWRecordControl())
 		{
+		}
+
+		/// <summary>
+		/// The same panel with another title and page.
+		/// </summary>
+		public ItemRecords(string title, Control page)
+		{
+			this.title = title;
+			control = page;
 			SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
 
 			Size = new Size(400,  300);
@@ -107,8 +117,8 @@ namespace melveTo
 			e.Graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
 			// The title is drawn twice: first one pixel lower in the light colour, then in the
 			// dark colour, which gives an embossed look.
-			e.Graphics.DrawString(Lang.MenuRecordingFull, gFontTitle, gBrushTitleBack, 30, 11);
-			e.Graphics.DrawString(Lang.MenuRecordingFull, gFontTitle, gBrushTitleFore, 30, 10);
+			e.Graphics.DrawString(title, gFontTitle, gBrushTitleBack, 30, 11);
+			e.Graphics.DrawString(title, gFontTitle, gBrushTitleFore, 30, 10);
 		}
 
 		protected override void OnResize(EventArgs e)

@@ -151,6 +151,11 @@ namespace melveTo
 		/// Надпись всплывающего окна предупреждения
 		/// </summary>
 		public const string default_Confirm_Caption		= "Предупреждение";
+
+		/// <summary>
+		/// Сообщение при запуске, если служба шлюза не отвечает
+		/// </summary>
+		public const string default_ServiceNotRunning	= "Служба SIP-GSM шлюза не отвечает. Запустите службу и повторите попытку.";
 		#endregion
 
 		#region Вкладка «Модемы»
@@ -580,6 +585,7 @@ namespace melveTo
 		/// This is the caption of the warning popup. HTML_Confirm is its body.
 		/// </summary>
 		public static string Confirm_Caption		= default_Confirm_Caption;
+		public static string ServiceNotRunning		= default_ServiceNotRunning;
 
 		// Вкладка «Модемы»
 		public static string DevList_BtnSet			= default_DevList_BtnSet;

@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using SipGsmServiceLib;
 using System.Diagnostics;
+using SipGsmServiceLib.Other;
+using SipGsmServiceLib.Remoting;
 
 namespace melveTo {
 	/// <summary>
@@ -333,7 +335,7 @@ namespace melveTo {
 			e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
 			SipGsmGate gate = EditValue.Gate;
-			PairGateConfig config = EditValue.Config;
+			SipGsmConfig config = EditValue.Config;
 
 			string str;
 			// Without a gate only the combo caption is drawn.
@@ -342,7 +344,7 @@ namespace melveTo {
 				e.Graphics.DrawString(gate.Model, gFont1, gBrush1, 32, 7);
 
 				// Рисуем IMEI/SIM
-				bool isSim = gate.SimReady && !gate.IsModemHangs;
+				bool isSim = gate.SimReady && !gate.Down;
 				if (isSim) {
 					str = gate.Operator + ", ";
 					// Uses the IMEI when the SIM number is empty.
@@ -355,7 +357,7 @@ namespace melveTo {
 					e.Graphics.DrawString(str, gFontTitle, gBrushTitleBack, 30, 18);
 					e.Graphics.DrawString(str, gFontTitle, gBrushTitleFore, 30, 17);
 				} else {
-					if (gate.IsModemHangs) str = Lang.ModemError_NoResponse;
+					if (gate.Down) str = Lang.ModemError_NoResponse;
 					else str = Lang.ModemError_SimInvalidOrPin;
 					GWDeviceList.DrawErrorIcon(e.Graphics, 13, 22, gBrushTitleBack);
 					GWDeviceList.DrawErrorIcon(e.Graphics, 13, 21, gBrush4);
@@ -532,5 +534,182 @@ namespace melveTo {
 			this.ResumeLayout(false);
 		}
 
+	}
+
+	/// <summary>
+	/// The manager's main window: the GWMenu header and one panel per tab. The Setting tab shows
+	/// the modem list, a modem's settings or the update question; the list is refreshed from the
+	/// service every ClientRefreshModemPeriod ms.
+	/// </summary>
+	public class SipGsmForm : Form {
+
+		[STAThread]
+		public static void Main() {
+			Application.EnableVisualStyles();
+			CommonSettings.LoadSettings();
+			RemoteService remote = new RemoteService();
+			if (!remote.ConnectToService()) {
+				MessageBox.Show(Lang.ServiceNotRunning, Lang.MainCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+			Application.Run(new SipGsmForm(remote));
+			remote.Disconnect();
+		}
+
+		RemoteService m_Remote;
+		PairGateConfig[] m_Gates = new PairGateConfig[0];
+		PairGateConfig[] m_CopySources = new PairGateConfig[0];
+
+		GWMenu gMenu = new GWMenu();
+		GWDeviceList deviceList = new GWDeviceList();
+		ItemDeviceSettings itemDeviceSettings = new ItemDeviceSettings();
+		ItemConfirm itemConfirm = new ItemConfirm();
+		Control[] items;
+		Control settingPage;
+		Timer tmrRefresh = new Timer();
+
+		public SipGsmForm(RemoteService remote) {
+			m_Remote = remote;
+			Text = Lang.MainCaption;
+			FormBorderStyle = FormBorderStyle.None;
+			StartPosition = FormStartPosition.CenterScreen;
+			Size = new Size(780, 640);
+			BackColor = Color.FromArgb(240, 241, 245);
+
+			ItemRecords itemSetting = new ItemRecords(Lang.MenuSettingFull, deviceList);
+			ItemRecords itemRouting = new ItemRecords(Lang.MenuRoutingFull, new GWRoutingControl());
+			ItemRecords itemRecords = new ItemRecords();
+			ItemIVR itemIVR = new ItemIVR();
+			ItemRecords itemCallCenter = new ItemRecords(Lang.MenuCallCenterFull, new GWRoutingControl(Lang.HTML_CallCenter));
+			ItemStat itemStat = new ItemStat();
+			items = new Control[] { itemSetting, itemRouting, itemRecords, itemIVR, itemCallCenter, itemStat };
+			settingPage = itemSetting;
+
+			itemSetting.OnCloseClick += Close;
+			itemRouting.OnCloseClick += Close;
+			itemRecords.OnCloseClick += Close;
+			itemIVR.OnCloseClick += Close;
+			itemCallCenter.OnCloseClick += Close;
+			itemStat.OnCloseClick += Close;
+			deviceList.OnSetClick += deviceList_OnSetClick;
+			deviceList.OnUpdateClick += deviceList_OnUpdateClick;
+			itemDeviceSettings.OnClose += itemDeviceSettings_OnClose;
+			itemDeviceSettings.Combobox.SelectedIndexChanged += Combobox_SelectedIndexChanged;
+			itemConfirm.RightButton = ItemConfirm.ERightButton.Cancel;
+			itemConfirm.OnContinueClick += itemConfirm_OnContinueClick;
+			itemConfirm.OnCancelClick += ShowList;
+			itemConfirm.OnCloseClick += ShowList;
+
+			// The pages fill what the header, docked after them, leaves.
+			foreach (Control page in new Control[] { itemSetting, itemDeviceSettings, itemConfirm, itemRouting, itemRecords, itemIVR, itemCallCenter, itemStat }) {
+				page.Dock = DockStyle.Fill;
+				page.Visible = false;
+				page.Parent = this;
+			}
+			gMenu.Dock = DockStyle.Top;
+			gMenu.Height = 110;
+			gMenu.Parent = this;
+			gMenu.OnItemChange += ShowItem;
+			gMenu.OnCloseClick += Close;
+
+			m_Remote.OnShutdown += m_Remote_OnShutdown;
+			tmrRefresh.Interval = CommonSettings.ClientRefreshModemPeriod;
+			tmrRefresh.Tick += delegate { RefreshGates(); };
+			RefreshGates();
+			tmrRefresh.Start();
+			ShowItem(0);
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e) {
+			tmrRefresh.Stop();
+			base.OnFormClosed(e);
+		}
+
+		/// <summary>
+		/// The service is going down or has no licence: the manager closes.
+		/// </summary>
+		bool m_Remote_OnShutdown(object[] param, out object[] result) {
+			result = null;
+			BeginInvoke(new MethodInvoker(Close));
+			return true;
+		}
+
+		void ShowItem(int index) {
+			gMenu.SelectedItem = index;
+			Control shown = index == 0 ? settingPage : items[index];
+			foreach (Control page in Controls) {
+				if (page != gMenu) page.Visible = page == shown;
+			}
+		}
+
+		void ShowSettingPage(Control page) {
+			settingPage = page;
+			ShowItem(0);
+		}
+
+		void ShowList() {
+			ShowSettingPage(items[0]);
+		}
+
+		/// <summary>
+		/// Each gate with the config the service keeps for it in Cfg/, sorted by IMEI.
+		/// </summary>
+		void RefreshGates() {
+			SipGsmGate[] gates;
+			if (!m_Remote.GetGates(out gates)) return;
+			PairGateConfig[] pairs = new PairGateConfig[gates.Length];
+			for (int i = 0; i < gates.Length; i++) {
+				SipGsmConfig config = new SipGsmConfig();
+				pairs[i] = new PairGateConfig(gates[i], config.Load(gates[i].Imei) ? config : null);
+			}
+			Array.Sort(pairs, new PairGateConfig.Comparer());
+			m_Gates = pairs;
+			deviceList.Items = pairs;
+		}
+
+		void deviceList_OnSetClick(int index) {
+			SipGsmGate gate = m_Gates[index].Gate;
+			SipGsmConfig config = new SipGsmConfig();
+			if (!config.Load(gate.Imei)) config.Imei = gate.Imei;
+
+			m_CopySources = Array.FindAll(m_Gates, pair => pair.Gate.Imei.Length > 0 && pair.Gate.Imei != gate.Imei);
+			itemDeviceSettings.Combobox.Items.Clear();
+			foreach (PairGateConfig pair in m_CopySources) {
+				itemDeviceSettings.Combobox.Items.Add(pair.Gate.Model + " " + pair.Gate.Imei);
+			}
+			itemDeviceSettings.ComboVisible = m_CopySources.Length > 0;
+			itemDeviceSettings.EditValue = new PairGateConfig(gate, config);
+			ShowSettingPage(itemDeviceSettings);
+			itemDeviceSettings.ShowControls();
+		}
+
+		/// <summary>
+		/// Copies every setting of the chosen modem into the edited config; its IMEI stays.
+		/// </summary>
+		void Combobox_SelectedIndexChanged(object sender, EventArgs e) {
+			int index = itemDeviceSettings.Combobox.SelectedIndex;
+			if (index < 0) return;
+			SipGsmConfig from = new SipGsmConfig();
+			from.Load(m_CopySources[index].Gate.Imei);
+			SipGsmConfig.Copy(from, itemDeviceSettings.EditValue.Config);
+			itemDeviceSettings.UpdateEditValue();
+		}
+
+		void itemDeviceSettings_OnClose(bool save) {
+			if (save) m_Remote.SaveConfig(itemDeviceSettings.EditValue.Config);
+			itemDeviceSettings.HideControls();
+			ShowList();
+			RefreshGates();
+		}
+
+		void deviceList_OnUpdateClick(object sender, EventArgs e) {
+			ShowSettingPage(itemConfirm);
+		}
+
+		void itemConfirm_OnContinueClick() {
+			m_Remote.ApplyCurrent();
+			ShowList();
+			RefreshGates();
+		}
 	}
 }
