@@ -41,9 +41,9 @@ namespace melveTo
 
 			Section(Lang.DevSet_Mode_Title);
 			rbRouter = Radio(Lang.DevSet_Mode_Radio1, 15, 560);
-			Hint(Lang.DevSet_Mode_Label1, 32, 20);
+			Hint(Lang.DevSet_Mode_Label1, 32, 30);
 			rbGate = Radio(Lang.DevSet_Mode_Radio2, 15, 560);
-			Hint(Lang.DevSet_Mode_Label2, 32, 20);
+			Hint(Lang.DevSet_Mode_Label2, 32, 30);
 			Pair(rbRouter, rbGate);
 
 			Section(Lang.DevSet_SIP_Title);
@@ -104,9 +104,10 @@ namespace melveTo
 			section.Bounds = new Rectangle(15, top, Width - 45, 40);
 			section.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
 			section.Parent = this;
+			row = 8;
 			Label label = Caption(title);
 			label.Font = gFontTitle;
-			label.Width = 500;
+			label.Size = new Size(500, 20);
 			row = 40;
 		}
 
@@ -160,7 +161,8 @@ namespace melveTo
 				label.Text = hint;
 				label.Font = gFont;
 				label.ForeColor = gColorHint;
-				label.Bounds = new Rectangle(390, row + 3, 240, 16);
+				label.Bounds = new Rectangle(390, row + 3, section.Width - 400, 16);
+				label.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
 				label.Parent = section;
 			}
 			return Box(200, 180);

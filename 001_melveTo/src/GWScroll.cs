@@ -25,6 +25,7 @@ namespace melveTo
 			SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
 			TabStop = false;
 			Width = 13;
+			Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Right;
 		}
 
 		public int PageTop

@@ -622,6 +622,7 @@ namespace melveTo {
 
 		protected override void OnFormClosed(FormClosedEventArgs e) {
 			tmrRefresh.Stop();
+			m_Remote.OnShutdown -= m_Remote_OnShutdown;
 			base.OnFormClosed(e);
 		}
 
