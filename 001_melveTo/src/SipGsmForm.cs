@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using SipGsmServiceLib;
 using System.Diagnostics;
+using SipGsmServiceLib.Activation;
 using SipGsmServiceLib.Other;
 using SipGsmServiceLib.Remoting;
 
@@ -551,6 +552,12 @@ namespace melveTo {
 			if (!remote.ConnectToService()) {
 				MessageBox.Show(Lang.ServiceNotRunning, Lang.MainCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
+			}
+			bool needShow;
+			if (remote.NeedShow(out needShow) && needShow) {
+				ActivationForm activation = new ActivationForm();
+				activation.SetRemoteServer(remote);
+				activation.ShowDialog();
 			}
 			Application.Run(new SipGsmForm(remote));
 			remote.Disconnect();

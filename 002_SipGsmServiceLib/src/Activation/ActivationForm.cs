@@ -10,9 +10,9 @@ using SipGsmServiceLib.Objects;
 using SipGsmServiceLib.Other;
 using SipGsmServiceLib.Activation.Components;
 using SipGsmServiceLib.Activation.Controls;
-using SipGsmServiceLib.Activation.Error;
 using SipGsmServiceLib.Activation.Classes;
 using SipGsmServiceLib.Remoting;
+using SipGsmServiceLib.Tcp;
 namespace SipGsmServiceLib.Activation
 {
   public class ActivationForm : System.Windows.Forms.Form
@@ -922,14 +922,14 @@ namespace SipGsmServiceLib.Activation
           {
             // A failed attempt with no error from the licence server is treated as a server-side
             // error.
-            if (m_ConnectionAttemptResult.resLanvaria == EResultLanvaria.noerror)
+            if (m_ConnectionAttemptResult.resLanvaria == EHttpConnectionResult.Success)
             {
               this.ChangeViewMode_Forward(EAMode.L09_AutoSrvError);
               return;
             }
             m_ActivatedLicense = "";
             m_ActivatedLicenseBytes = null;
-            if (m_ConnectionAttemptResult.resGoogle != EConnectStatus.Success)
+            if (m_ConnectionAttemptResult.resGoogle != EHttpConnectionResult.Success)
             {
               // A first connectivity failure offers the connection and proxy step. Once that step
               // has been tried, the internet error is shown.
@@ -946,12 +946,12 @@ namespace SipGsmServiceLib.Activation
               this.ChangeViewMode_Forward(EAMode.L06_AutoConnectionMode);
               return;
             }
-            if (m_ConnectionAttemptResult.resLanvaria != EResultLanvaria.noerror)
+            if (m_ConnectionAttemptResult.resLanvaria != EHttpConnectionResult.Success)
             {
               this.ChangeViewMode_Forward(EAMode.L08_AutoInetError);
               return;
             }
-            if (m_ConnectionAttemptResult.srvError != ESrvError.NoError)
+            if (m_ConnectionAttemptResult.srvError != EActivationServerError.Success)
             {
               this.ChangeViewMode_Forward(EAMode.L09_AutoSrvError);
               return;

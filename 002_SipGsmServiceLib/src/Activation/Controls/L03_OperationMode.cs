@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 
 using SipGsmServiceLib.Other;
 using SipGsmServiceLib.Activation.Components;
-using SipGsmServiceLib.Activation.Objects;
 using SipGsmServiceLib.Objects;
 
 namespace SipGsmServiceLib.Activation.Controls

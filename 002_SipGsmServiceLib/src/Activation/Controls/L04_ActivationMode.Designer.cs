@@ -7,7 +7,6 @@ using SipGsmServiceLib.Other;
 
 using SipGsmServiceLib.Activation;
 using SipGsmServiceLib.Activation.Components;
-using SipGsmServiceLib.Activation.Forms;
 using SipGsmServiceLib;
 
 namespace SipGsmServiceLib.Activation.Controls

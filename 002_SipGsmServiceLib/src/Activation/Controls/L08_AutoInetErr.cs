@@ -6,6 +6,7 @@ using SipGsmServiceLib.Activation.Classes;
 using SipGsmServiceLib.Activation.Components;
 
 using SipGsmServiceLib.Other;
+using SipGsmServiceLib.Tcp;
 
 namespace SipGsmServiceLib.Activation.Controls
 {
@@ -69,7 +70,7 @@ namespace SipGsmServiceLib.Activation.Controls
                 info2 += "<br>— " + LangHash.Get(m_LangPref + "iFirewall", "Брандмауэр (firewall) закрывает доступ к интернету.");
                 // With no proxy, or no connection info, only a hint to set one is listed. With a
                 // proxy, its address, port, credentials and reachability are listed instead.
-                if (info == null || info.ProxyMode == AInetConnProxyMode.None)
+                if (info == null || info.ProxyMode == EAProxyMode.None)
                     info2 += "<br>— " + LangHash.Get(m_LangPref + "iNoProxy", "Не указан прокси-сервер в случае его использования.");
                 else
                 {
@@ -89,7 +90,7 @@ namespace SipGsmServiceLib.Activation.Controls
                 return;
             }
 
-            if (result.resGoogle != CAServerConnectInfo.ServerState.Ok)
+            if (result.resGoogle != EHttpConnectionResult.Success)
             {
                 // The "reasoninet" translation goes through string.Format. It must keep {0} for
                 // the detail and contain no other unescaped braces, or Format throws.
@@ -100,7 +101,7 @@ namespace SipGsmServiceLib.Activation.Controls
                 string info2 = LangHash.Get(m_LangPref + "possiblereasons", "Возможные причины:");
                 info2 += "<br>— " + LangHash.Get(m_LangPref + "iNoConnection", "Отсутствует соединение с интернетом.");
                 info2 += "<br>— " + LangHash.Get(m_LangPref + "iFirewall", "Брандмауэр (firewall) закрывает доступ к интернету.");
-                if (info == null || info.ProxyMode == AInetConnProxyMode.None)
+                if (info == null || info.ProxyMode == EAProxyMode.None)
                     info2 += "<br>— " + LangHash.Get(m_LangPref + "iNoProxy", "Не указан прокси-сервер в случае его использования.");
                 else
                     {
