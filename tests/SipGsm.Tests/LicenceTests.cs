@@ -124,15 +124,6 @@ namespace SipGsm.Tests
 			RemoveLicenceFiles();
 		}
 
-		private static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		private static CAServerConnectInfo TryConnect(RunningService service, int port)
 		{
 			CommonSettings.ActivationServerDomain = "127.0.0.1";
@@ -149,12 +140,10 @@ namespace SipGsm.Tests
 		[Fact]
 		public void OnlineActivationCarriesTheServersRefusalOrTheConnectionError()
 		{
-			string stub = Path.Combine(Stubs.Folder, "LicenceServer", "licence_server.py");
-			int port = FreePort();
-			Process server = Process.Start(new ProcessStartInfo("python3", "\"" + stub + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true });
+			int port = Stubs.FreePort();
+			Process server = Stubs.StartLicenceServer(port);
 			try
 			{
-				server.StandardOutput.ReadLine();
 				using (RunningService service = new RunningService())
 				{
 					CAServerConnectInfo refused = TryConnect(service, port);
@@ -203,6 +192,26 @@ namespace SipGsm.Tests
 				}
 				return Path.Combine(dir, "stubs");
 			}
+		}
+
+		public static int FreePort()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			return port;
+		}
+
+		/// <summary>
+		/// The licence server stand-in on 127.0.0.1, once it listens.
+		/// </summary>
+		public static Process StartLicenceServer(int port)
+		{
+			string stub = Path.Combine(Folder, "LicenceServer", "licence_server.py");
+			Process server = Process.Start(new ProcessStartInfo("python3", "\"" + stub + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true });
+			server.StandardOutput.ReadLine();
+			return server;
 		}
 	}
 }

@@ -95,10 +95,9 @@ namespace SipGsm.Tests
 		}
 
 		[Fact]
-		public void ManagerProgramConnectsAndClosesWhenTheServiceShutsDown()
+		public void ManagerProgramConnectsToTheService()
 		{
 			string exe = Path.Combine(Path.GetDirectoryName(typeof(SipGsmForm).Assembly.Location), "melveTo.exe");
-			Process manager;
 			using (RunningService service = new RunningService())
 			{
 				// the service serves one manager at a time
@@ -106,12 +105,30 @@ namespace SipGsm.Tests
 				string log = Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "Service*").Last();
 				int connected = CountOf(ReadShared(log), "OnConnected --");
 				Assert.True(Modems.WaitFor(() => Modems.PortOpen(CommonSettings.ServerPort)));
-				manager = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
-				Assert.True(Modems.WaitFor(() => CountOf(ReadShared(log), "OnConnected --") > connected, 30000));
-				// the window listens for shutdown once it is up
-				System.Threading.Thread.Sleep(3000);
+				Process manager = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });
+				try
+				{
+					Assert.True(Modems.WaitFor(() => CountOf(ReadShared(log), "OnConnected --") > connected, 30000));
+				}
+				finally
+				{
+					manager.Kill();
+					manager.WaitForExit();
+				}
 			}
-			Assert.True(manager.WaitForExit(30000));
+		}
+
+		[Fact]
+		public void MainWindowClosesWhenTheServiceShutsDown()
+		{
+			RunningService service = new RunningService();
+			using (SipGsmForm form = new SipGsmForm(service.Remote))
+			{
+				form.Show();
+				SipGsmServiceObject.StopService();
+				Assert.True(Ui.Pump(() => form.IsDisposed));
+			}
+			service.Dispose();
 		}
 
 		private static string ReadShared(string path)

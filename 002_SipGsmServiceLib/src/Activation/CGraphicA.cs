@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Drawing;
 using System.Drawing.Text;
 
@@ -16,8 +15,6 @@ namespace SipGsmServiceLib.Activation
 		public static readonly Color ColorMain = Color.FromArgb(23, 107, 167);
 
 		public static TextRenderingHint CurrentTextRendering = TextRenderingHint.ClearTypeGridFit;
-
-		private static Hashtable m_Fonts = new Hashtable();
 
 		/// <summary>
 		/// Near-aligned both ways, cut with an ellipsis where the text does not fit.
@@ -40,21 +37,11 @@ namespace SipGsmServiceLib.Activation
 		}
 
 		/// <summary>
-		/// Fonts are made once for each name, size and style, and shared.
+		/// A new font each call: the caller owns it and may dispose it.
 		/// </summary>
 		public static Font GetFont(string name, float size, FontStyle style)
 		{
-			string key = name + "#" + size + "#" + style;
-			lock (m_Fonts)
-			{
-				Font font = m_Fonts[key] as Font;
-				if (font == null)
-				{
-					font = new Font(name, size, style);
-					m_Fonts[key] = font;
-				}
-				return font;
-			}
+			return new Font(name, size, style);
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace SipGsmServiceLib.Activation.Controls
 		private AProductInfo m_ActivatedProductInfo = null;
 		private string m_LangPref = "activation.label.l05.";
 		private bool m_IsSelfChange = false;
-		private int m_Top = 72;
+		private int m_Top = 84;
 
 		public L05_AutoFields()
 		{
@@ -64,7 +64,6 @@ namespace SipGsmServiceLib.Activation.Controls
 			box.BorderColor = CGraphicA.ColorBorder;
 			box.Font = CGraphicA.GetFont(8.25f);
 			box.Bounds = new Rectangle(160, m_Top, 208, 20);
-			box.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			box.TextChanged += new EventHandler(txt_TextChanged);
 			box.Parent = this;
 			m_Top += 28;
