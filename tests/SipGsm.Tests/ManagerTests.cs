@@ -131,6 +131,32 @@ namespace SipGsm.Tests
 			service.Dispose();
 		}
 
+		[Fact]
+		public void LongPageScrollsWithinItsLengthByWheelAndBar()
+		{
+			Control page = new Control();
+			using (Form form = new Form())
+			{
+				ItemRecords panel = new ItemRecords("title", page);
+				panel.Dock = DockStyle.Fill;
+				panel.Parent = form;
+				form.Show();
+				// the page sets its own height, as the text pages do
+				page.Height = 1000;
+				GWScroll bar = Ui.All<GWScroll>(panel).Single();
+				int top = page.Top;
+				Assert.True(bar.Visible);
+				typeof(Control).GetMethod("OnMouseWheel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(page, new object[] { new MouseEventArgs(MouseButtons.None, 0, 0, 0, -120) });
+				Assert.Equal(top - 15, page.Top);
+
+				bar.Scroll(-5000);
+				// the page's bottom stops at the bottom bar
+				Assert.Equal(panel.Height - 50, page.Bottom);
+				bar.Scroll(5000);
+				Assert.Equal(top, page.Top);
+			}
+		}
+
 		private static string ReadShared(string path)
 		{
 			using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
