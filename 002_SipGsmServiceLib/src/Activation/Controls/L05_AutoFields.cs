@@ -12,29 +12,19 @@ namespace SipGsmServiceLib.Activation.Controls
 	/// phone and e-mail. OnFilled tells whether every field is filled, which the licence server
 	/// needs to activate.
 	/// </summary>
-	public class L05_AutoFields : UserControl
+	public class L05_AutoFields : LFieldsPage
 	{
 		public event EventHandler OnFilled;
 
-		private OLabel lblH1;
-		private OLabel lblStageDescription;
 		private OTextBox txtRegNum, txtPassword, txtName, txtCity, txtPhone, txtEmail;
 		private AProductInfo m_ActivatedProductInfo = null;
-		private string m_LangPref = "activation.label.l05.";
+		private const string m_LangPref = "activation.label.l05.";
 		private bool m_IsSelfChange = false;
-		private int m_Top = 84;
 
 		public L05_AutoFields()
+			: base(LangHash.Get(m_LangPref + "header", "Регистрационные данные"),
+				LangHash.Get(m_LangPref + "description", "Введите регистрационный номер и пароль из регистрационного сертификата и сведения об организации."), 28)
 		{
-			BackColor = Color.White;
-			Size = new Size(384, 392);
-
-			lblH1 = Label(8, 24, 16);
-			lblH1.Font = CGraphicA.GetFont("Tahoma", 9.0F, FontStyle.Bold);
-			lblH1.Text = LangHash.Get(m_LangPref + "header", "Регистрационные данные");
-			lblStageDescription = Label(8, 44, 28);
-			lblStageDescription.Text = LangHash.Get(m_LangPref + "description", "Введите регистрационный номер и пароль из регистрационного сертификата и сведения об организации.");
-
 			txtRegNum = Field(LangHash.Get(m_LangPref + "regnum", "Регистрационный номер:"));
 			txtPassword = Field(LangHash.Get(m_LangPref + "password", "Пароль:"));
 			txtPassword.PasswordChar = '*';
@@ -45,28 +35,10 @@ namespace SipGsmServiceLib.Activation.Controls
 			txtEmail = Field(LangHash.Get(m_LangPref + "email", "Электронная почта:"));
 		}
 
-		private OLabel Label(int left, int top, int height)
-		{
-			OLabel label = new OLabel();
-			label.ForeColor = Color.Black;
-			label.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-			label.Bounds = new Rectangle(left, top, 360, height);
-			label.Parent = this;
-			return label;
-		}
-
 		private OTextBox Field(string caption)
 		{
-			OLabel label = Label(8, m_Top + 3, 16);
-			label.Width = 150;
-			label.Text = caption;
-			OTextBox box = new OTextBox();
-			box.BorderColor = CGraphicA.ColorBorder;
-			box.Font = CGraphicA.GetFont(8.25f);
-			box.Bounds = new Rectangle(160, m_Top, 208, 20);
+			OTextBox box = Field(caption, 8);
 			box.TextChanged += new EventHandler(txt_TextChanged);
-			box.Parent = this;
-			m_Top += 28;
 			return box;
 		}
 

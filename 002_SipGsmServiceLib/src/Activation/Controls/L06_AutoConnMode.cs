@@ -12,50 +12,30 @@ namespace SipGsmServiceLib.Activation.Controls
 	/// SOCKS5, with the proxy's address, port, login and password. A proxy with a login uses
 	/// basic authentication.
 	/// </summary>
-	public class L06_AutoConnMode : UserControl
+	public class L06_AutoConnMode : LFieldsPage
 	{
 		public event EventHandler OnTypeSelected;
 
-		private OLabel lblH1;
-		private OLabel lblStageDescription;
 		private ORadioButton rDirect, rHttp, rSocks5;
 		private OTextBox txtAddress, txtPort, txtLogin, txtPassword;
-		private string m_LangPref = "activation.label.l06.";
+		private const string m_LangPref = "activation.label.l06.";
 		private bool m_IsSelfChange = false;
-		private int m_Top = 80;
 
 		public L06_AutoConnMode()
+			: base(LangHash.Get(m_LangPref + "header", "Подключение к интернет"),
+				LangHash.Get(m_LangPref + "description", "Не удалось подключиться к серверу активации. Укажите способ подключения компьютера с сервером к интернет."), 32)
 		{
-			BackColor = Color.White;
-			Size = new Size(384, 392);
-
-			lblH1 = Label(8, 24, 16);
-			lblH1.Font = CGraphicA.GetFont("Tahoma", 9.0F, FontStyle.Bold);
-			lblH1.Text = LangHash.Get(m_LangPref + "header", "Подключение к интернет");
-			lblStageDescription = Label(8, 44, 32);
-			lblStageDescription.Text = LangHash.Get(m_LangPref + "description", "Не удалось подключиться к серверу активации. Укажите способ подключения компьютера с сервером к интернет.");
-
 			rDirect = Radio(LangHash.Get(m_LangPref + "rdirect", "Прямое подключение"));
 			rHttp = Radio(LangHash.Get(m_LangPref + "rhttp", "Через HTTP-прокси"));
 			rSocks5 = Radio(LangHash.Get(m_LangPref + "rsocks5", "Через SOCKS5-прокси"));
 			m_Top += 8;
-			txtAddress = Field(LangHash.Get(m_LangPref + "address", "Адрес прокси:"));
-			txtPort = Field(LangHash.Get(m_LangPref + "port", "Порт:"));
+			txtAddress = Field(LangHash.Get(m_LangPref + "address", "Адрес прокси:"), 28);
+			txtPort = Field(LangHash.Get(m_LangPref + "port", "Порт:"), 28);
 			txtPort.Text = "8080";
-			txtLogin = Field(LangHash.Get(m_LangPref + "login", "Логин:"));
-			txtPassword = Field(LangHash.Get(m_LangPref + "password", "Пароль:"));
+			txtLogin = Field(LangHash.Get(m_LangPref + "login", "Логин:"), 28);
+			txtPassword = Field(LangHash.Get(m_LangPref + "password", "Пароль:"), 28);
 			txtPassword.PasswordChar = '*';
 			UpdateFields();
-		}
-
-		private OLabel Label(int left, int top, int height)
-		{
-			OLabel label = new OLabel();
-			label.ForeColor = Color.Black;
-			label.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
-			label.Bounds = new Rectangle(left, top, 360, height);
-			label.Parent = this;
-			return label;
 		}
 
 		private ORadioButton Radio(string text)
@@ -71,20 +51,6 @@ namespace SipGsmServiceLib.Activation.Controls
 			radio.Parent = this;
 			m_Top += 24;
 			return radio;
-		}
-
-		private OTextBox Field(string caption)
-		{
-			OLabel label = Label(28, m_Top + 3, 16);
-			label.Width = 120;
-			label.Text = caption;
-			OTextBox box = new OTextBox();
-			box.BorderColor = CGraphicA.ColorBorder;
-			box.Font = CGraphicA.GetFont(8.25f);
-			box.Bounds = new Rectangle(160, m_Top, 208, 20);
-			box.Parent = this;
-			m_Top += 28;
-			return box;
 		}
 
 		private void UpdateFields()
