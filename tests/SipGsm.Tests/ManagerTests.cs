@@ -102,7 +102,7 @@ namespace SipGsm.Tests
 			{
 				// the service serves one manager at a time
 				service.Remote.Disconnect();
-				string log = Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "Service*").Last();
+				string log = Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "Service*").Max();
 				int connected = CountOf(ReadShared(log), "OnConnected --");
 				Assert.True(Modems.WaitFor(() => Modems.PortOpen(CommonSettings.ServerPort)));
 				Process manager = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false });

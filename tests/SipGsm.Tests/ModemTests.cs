@@ -67,7 +67,7 @@ namespace SipGsm.Tests
 				SipGsmGate[] gates = service.WaitForGates(g => Filled(g, 2));
 				Assert.All(gates, g => Assert.True(g.ModemGate));
 			}
-			string log = File.ReadAllText(Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "gt_mngr*").Last());
+			string log = File.ReadAllText(Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "gt_mngr*").Max());
 			string apply = log.Substring(log.LastIndexOf("ApplyCurrent -->"));
 			Assert.Equal(2, CountOf(apply, "StopGate -- closed."));
 			Assert.Equal(2, CountOf(apply, "ApplyCurrent -- started."));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using SipGsmServiceLib;
 using SipGsmServiceLib.Objects;
 using SipGsmServiceLib.Other;
@@ -13,31 +14,19 @@ namespace SipGsm.Tests
 		[Fact]
 		public void ServiceAnswersManagerAndClosesPortOnStop()
 		{
-			Modems.Write();
-			SipGsmServiceObject.StartService();
-			RemoteService remote = new RemoteService();
-			try
+			using (RunningService service = new RunningService())
 			{
-				Assert.True(Modems.WaitFor(() => Modems.PortOpen(CommonSettings.ServerPort)));
-				Assert.True(remote.ConnectToService());
-
 				SipGsmGate[] gates;
-				Assert.True(remote.GetGates(out gates));
+				Assert.True(service.Remote.GetGates(out gates));
 				Assert.Empty(gates);
 
 				bool need;
-				Assert.True(remote.NeedShow(out need));
+				Assert.True(service.Remote.NeedShow(out need));
 				Assert.True(need);
 			}
-			finally
-			{
-				SipGsmServiceObject.StopService();
-				remote.Disconnect();
-			}
 			Assert.False(Modems.PortOpen(CommonSettings.ServerPort));
-			string log = File.ReadAllText(Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "Service*")[0]);
-			Assert.Contains("Service started", log);
-			Assert.Contains("service stopped", log);
+			string log = File.ReadAllText(Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "Service*").Max());
+			Assert.True(log.LastIndexOf("service stopped") > log.LastIndexOf("Service started"));
 		}
 
 		[Fact]

@@ -102,7 +102,7 @@ namespace SipGsm.Tests
 				Ui.Click(Ui.Page(form), Lang.ButtonCancel);
 				Assert.Same(list, Ui.Find<GWDeviceList>(Ui.Page(form)));
 
-				string log = Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "gt_mngr*").Last();
+				string log = Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "gt_mngr*").Max();
 				int applied = CountApplies(log);
 				Ui.Click(Ui.Page(form), Lang.ButtonUpdateDevices);
 				Ui.Click(Ui.Page(form), Lang.ButtonContinue);
