@@ -115,6 +115,8 @@ namespace SipGsm.Tests
 					manager.Kill();
 					manager.WaitForExit();
 				}
+				// listening again once it has seen the manager go
+				Assert.True(Modems.WaitFor(() => Modems.PortOpen(CommonSettings.ServerPort)));
 			}
 		}
 
