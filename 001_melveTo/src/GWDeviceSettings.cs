@@ -119,26 +119,33 @@ namespace melveTo
 			Height = top;
 		}
 
-		Label Caption(string text)
+		Label Text(string text, Color color, Rectangle bounds)
 		{
 			Label label = new Label();
 			label.Text = text;
 			label.Font = gFont;
-			label.ForeColor = gColorFore;
-			label.Bounds = new Rectangle(15, row + 3, 180, 16);
+			label.ForeColor = color;
+			label.Bounds = bounds;
 			label.Parent = section;
 			return label;
 		}
 
+		Label Caption(string text)
+		{
+			return Text(text, gColorFore, new Rectangle(15, row + 3, 180, 16));
+		}
+
+		/// <summary>
+		/// A grey explanation from left to the section's right edge.
+		/// </summary>
+		void Hint(string text, int left, int top, int height)
+		{
+			Text(text, gColorHint, new Rectangle(left, top, section.Width - left - 10, height)).Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
+		}
+
 		void Hint(string text, int left, int height)
 		{
-			Label label = new Label();
-			label.Text = text;
-			label.Font = gFont;
-			label.ForeColor = gColorHint;
-			label.Bounds = new Rectangle(left, row, section.Width - left - 10, height);
-			label.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
-			label.Parent = section;
+			Hint(text, left, row, height);
 			row += height + 4;
 		}
 
@@ -155,16 +162,7 @@ namespace melveTo
 		GWTextBox Field(string caption, string hint)
 		{
 			Caption(caption);
-			if (hint.Length > 0)
-			{
-				Label label = new Label();
-				label.Text = hint;
-				label.Font = gFont;
-				label.ForeColor = gColorHint;
-				label.Bounds = new Rectangle(390, row + 3, section.Width - 400, 16);
-				label.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
-				label.Parent = section;
-			}
+			if (hint.Length > 0) Hint(hint, 390, row + 3, 16);
 			return Box(200, 180);
 		}
 

@@ -13,14 +13,13 @@ namespace SipGsmServiceLib.Activation.Controls
 	/// the licence file the site gives back. The file's bytes go to OnCheckFile, and OnFilled
 	/// lets the wizard go on once a file has been read.
 	/// </summary>
-	public class L10_ManualFields : UserControl
+	public class L10_ManualFields : LFieldsPage
 	{
 		public event EventHandler OnFilled;
 		public event LinkClickInvoker OnLinkClicked;
 		public event CheckFileInvoker OnCheckFile;
 		public event NotifyInvoker OnPopupNotify;
 
-		private OLabel lblH1;
 		private OLabelHtml lblInfo;
 		private OLabel lblCode;
 		private OTextBox txtCode;
@@ -31,17 +30,14 @@ namespace SipGsmServiceLib.Activation.Controls
 		private EARegType m_SelectedRegType = EARegType.None;
 		private int m_SelectedDongleId9 = 0;
 		private string m_CodeKey = null;
-		private string m_LangPref = "activation.label.l10.";
+		private const string m_LangPref = "activation.label.l10.";
 
+		/// <summary>
+		/// The description is a label with a link, made here instead of the page's plain one.
+		/// </summary>
 		public L10_ManualFields()
+			: base(LangHash.Get(m_LangPref + "header", "Активация в ручном режиме"), "", 0)
 		{
-			BackColor = Color.White;
-			Size = new Size(384, 392);
-
-			lblH1 = Label(24, 16);
-			lblH1.Font = CGraphicA.GetFont("Tahoma", 9.0F, FontStyle.Bold);
-			lblH1.Text = LangHash.Get(m_LangPref + "header", "Активация в ручном режиме");
-
 			lblInfo = new OLabelHtml();
 			lblInfo.AutoHeight = true;
 			lblInfo.BackColor = Color.White;
@@ -53,7 +49,7 @@ namespace SipGsmServiceLib.Activation.Controls
 			lblInfo.LinkClick += new OLabelHtml.LinkClickHandler(lblInfo_LinkClick);
 			lblInfo.Parent = this;
 
-			lblCode = Label(128, 16);
+			lblCode = Label(8, 128, 16);
 			lblCode.Text = LangHash.Get(m_LangPref + "acode", "Активационный код:");
 			txtCode = new OTextBox();
 			txtCode.ReadOnly = true;
@@ -62,7 +58,7 @@ namespace SipGsmServiceLib.Activation.Controls
 			txtCode.Bounds = new Rectangle(8, 148, 360, 20);
 			txtCode.Parent = this;
 
-			lblFile = Label(184, 16);
+			lblFile = Label(8, 184, 16);
 			lblFile.Text = LangHash.Get(m_LangPref + "file", "Файл лицензии:");
 			txtFile = new OButtonEdit();
 			txtFile.ReadOnly = true;
@@ -70,15 +66,6 @@ namespace SipGsmServiceLib.Activation.Controls
 			txtFile.Bounds = new Rectangle(8, 204, 360, 20);
 			txtFile.OnButtonPressed += new EventHandler(txtFile_OnButtonPressed);
 			txtFile.Parent = this;
-		}
-
-		private OLabel Label(int top, int height)
-		{
-			OLabel label = new OLabel();
-			label.ForeColor = Color.Black;
-			label.Bounds = new Rectangle(8, top, 360, height);
-			label.Parent = this;
-			return label;
 		}
 
 		public AProductInfo ActivatedProductInfo
