@@ -556,8 +556,8 @@ namespace SipGsmServiceLib
 		{
 			outparam = null;
 			m_log.Write("OnTerminate --");
-			System.Windows.Forms.Timer tmr_Terminate = new System.Windows.Forms.Timer();
-			tmr_Terminate.Tick += new EventHandler(TerminateProc);
+			System.Timers.Timer tmr_Terminate = new System.Timers.Timer();
+			tmr_Terminate.Elapsed += new System.Timers.ElapsedEventHandler(TerminateProc);
 			tmr_Terminate.Interval = 1000;
 			tmr_Terminate.Start();
 			return true;

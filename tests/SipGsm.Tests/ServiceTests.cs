@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using SipGsmServiceLib;
 using SipGsmServiceLib.Objects;
 using SipGsmServiceLib.Other;
@@ -27,6 +29,34 @@ namespace SipGsm.Tests
 			Assert.False(Modems.PortOpen(CommonSettings.ServerPort));
 			string log = File.ReadAllText(Directory.GetFiles(Path.Combine(CommonSettings.BaseLogDir, "Service"), "Service*").Max());
 			Assert.True(log.LastIndexOf("service stopped") > log.LastIndexOf("Service started"));
+		}
+
+		[Fact]
+		public void ServiceProgramEndsWhenTheManagerAsksItTo()
+		{
+			// the client must reach the started program, not a service of this test host
+			Assert.False(Modems.PortOpen(CommonSettings.ServerPort));
+			Modems.Write(RunningService.Modem1);
+			string bin = typeof(ServiceTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppOutputPath").Value;
+			ProcessStartInfo start = new ProcessStartInfo("mono", "SipGsmService.exe") { WorkingDirectory = bin, UseShellExecute = false, RedirectStandardInput = true };
+			// a service runs with no display
+			start.EnvironmentVariables.Remove("DISPLAY");
+			Process service = Process.Start(start);
+			try
+			{
+				Assert.True(Modems.WaitFor(() => Modems.PortOpen(CommonSettings.ServerPort), 30000));
+				RemoteService remote = new RemoteService();
+				Assert.True(remote.ConnectToService());
+				Assert.True(remote.Terminate());
+				Assert.True(service.WaitForExit(10000));
+			}
+			finally
+			{
+				if (!service.HasExited)
+				{
+					service.Kill();
+				}
+			}
 		}
 
 		[Fact]
