@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using SipGsmServiceLib;
 using SipGsmServiceLib.Objects;
 using SipGsmServiceLib.Other;
@@ -37,7 +36,7 @@ namespace SipGsm.Tests
 			// the client must reach the started program, not a service of this test host
 			Assert.False(Modems.PortOpen(CommonSettings.ServerPort));
 			Modems.Write(RunningService.Modem1);
-			string bin = typeof(ServiceTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "AppOutputPath").Value;
+			string bin = Path.Combine(Path.GetDirectoryName(Stubs.Folder), "bin");
 			ProcessStartInfo start = new ProcessStartInfo("mono", "SipGsmService.exe") { WorkingDirectory = bin, UseShellExecute = false, RedirectStandardInput = true };
 			// a service runs with no display
 			start.EnvironmentVariables.Remove("DISPLAY");
