@@ -136,6 +136,8 @@ namespace SipGsm.Tests
 
 					wizard.Back();
 					Assert.Equal(EAMode.L05_AutoFields, wizard.Mode);
+					// at the wizard's size no caption lies over a box and hides what is typed
+					Assert.DoesNotContain(Ui.All<Label>(wizard.Page), l => Ui.All<OTextBox>(wizard.Page).Any(t => l.Bounds.IntersectsWith(t.Bounds)));
 					wizard.Button("btnExit").PerformClick();
 					Assert.Equal(DialogResult.Cancel, wizard.Form.DialogResult);
 				}

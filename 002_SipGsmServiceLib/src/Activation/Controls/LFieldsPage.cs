@@ -40,6 +40,8 @@ namespace SipGsmServiceLib.Activation.Controls
 		protected OTextBox Field(string caption, int captionLeft)
 		{
 			OLabel label = Label(captionLeft, m_Top + 3, 16);
+			// the caption keeps its width when the page is wider, so it stays clear of the box
+			label.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 			label.Width = 158 - captionLeft;
 			label.Text = caption;
 			OTextBox box = new OTextBox();
