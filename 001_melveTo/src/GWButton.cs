@@ -43,6 +43,8 @@ namespace melveTo
 
             if (gBrushBack != null)
                 gBrushBack.Dispose();
+            if (gBrushBackDown != null)
+                gBrushBackDown.Dispose();
 
             if (gBrushFore != null)
                 gBrushFore.Dispose();

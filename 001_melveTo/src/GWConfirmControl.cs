@@ -64,6 +64,7 @@ namespace melveTo
             // Href is started through the shell, so a link opens in its default handler.
             p.StartInfo = new ProcessStartInfo(e.Href);
             p.Start();
+            p.Dispose();
         }
 
         void GWRecordControl_Resize(object sender, EventArgs e)

@@ -59,6 +59,7 @@ namespace melveTo
                 {
                     components.Dispose();
                 }
+                ResetCache();
             }
             base.Dispose(disposing);
         }
@@ -117,9 +118,10 @@ namespace melveTo
                     return;
                 }
                 m_AutoHeight=value;
-                // Turning this on only schedules a repaint, and the height is applied during the
-                // next paint. Turning it off keeps the current height.
+                // Turning this on drops the cache and schedules a repaint, and the height is
+                // applied during the next paint. Turning it off keeps the current height.
                 if (m_AutoHeight) {
+                    ResetCache();
                     Invalidate();
                 }
             }
@@ -166,6 +168,10 @@ namespace melveTo
                 LastBitmap.Dispose();
                 LastBitmap=null;
             }
+        }
+        protected override void OnBackColorChanged(EventArgs e) {
+            ResetCache();
+            base.OnBackColorChanged(e);
         }
         protected override void OnPaint(PaintEventArgs e) {
             if (LastBitmap==null || LastBitmap.Size!=Size) {

@@ -201,6 +201,8 @@ namespace melveTo
                     {
                         m_Items = value;
                         CalculateItemsSize();
+                        AfterResize();
+                        CalculateCoordinates();
                         this.Invalidate();
                     }
                 }

@@ -85,6 +85,7 @@ namespace melveTo
 			System.Diagnostics.Process p = new System.Diagnostics.Process();
 			p.StartInfo =  new System.Diagnostics.ProcessStartInfo(e.Href);
 			p.Start();
+			p.Dispose();
 		}
 
 		private void GWRecordControl_Resize(object sender, EventArgs e)

@@ -145,6 +145,7 @@ namespace melveTo
 				// The content fits without scrolling, so it is pinned under the top bar.
 				control.Top = gTopBar.Height;
 				gScrollBar.Visible = false;
+				gScrollBar.PageTop = 0;
 			}
 		}
 

@@ -154,6 +154,7 @@ namespace melveTo
 			{
 				control.Top = gTopBar.Height;
 				gScrollBar.Visible = false;
+				gScrollBar.PageTop = 0;
 			}
 		}
 

@@ -134,7 +134,7 @@ namespace melveTo
 			if (!m_AllowDraw)
 				return;
 
-			if ((Text.Trim() == null) || (Text == "") || (Graphics == null) || (m_Font == null)) return;
+			if ((Text == null) || (Text == "") || (Graphics == null) || (m_Font == null)) return;
 
 			Links.Clear();
 
@@ -153,12 +153,11 @@ namespace melveTo
 				htmltext = Regex.Replace(htmltext, @"<[ncf](\s[^<]*>|>)", "", RegexOptions.IgnoreCase);
 				htmltext = Regex.Replace(htmltext, @"<br[^<]*>", "<n>", RegexOptions.IgnoreCase);
 				htmltext = Regex.Replace(htmltext, @"<(/?)center([^<]*)>", "<$1c$2>", RegexOptions.IgnoreCase);
-				htmltext = Regex.Replace(htmltext, @"<(/?)span([^<]*)>", "<$1f$2>", RegexOptions.IgnoreCase);
-				// Drops every tag whose first letter is not one of the handled ones, along with
-				// closing tags outside that set. Any kept tag starting with those letters reaches
-				// parseHtmlTag, and if its name is not listed there it stays Noname.
-				htmltext = Regex.Replace(htmltext, @"<[^abuincpsf/][^<]*>", "", RegexOptions.IgnoreCase);
-				htmltext = Regex.Replace(htmltext, @"</[^abuicpsf][^<]*>", "", RegexOptions.IgnoreCase);
+				htmltext = Regex.Replace(htmltext, @"<(/?)(?:span|font)([^<]*)>", "<$1f$2>", RegexOptions.IgnoreCase);
+				// Drops every tag whose name is not one of the handled one-letter names, along with
+				// closing tags outside that set, so only those names reach parseHtmlTag.
+				htmltext = Regex.Replace(htmltext, @"<(?![abuincpsf][\s>]|/)[^<]*>", "", RegexOptions.IgnoreCase);
+				htmltext = Regex.Replace(htmltext, @"</(?![abuicpsf][\s>])[^<]*>", "", RegexOptions.IgnoreCase);
 				// Whitespace is collapsed before &nbsp; is replaced. The resulting U+00A0 is
 				// therefore kept, and because Split uses only ' ' it joins the words on either
 				// side.
@@ -207,8 +206,8 @@ namespace melveTo
 			HTMLTag.TextAlign Align = HTMLTag.TextAlign.Left;
 			HTMLTag.TextAlign curAlign = Align;
 
-			// The stack of open tags has a fixed size of 1024. More opening tags than that throw
-			// IndexOutOfRangeException, which Draw does not catch.
+			// The stack of open tags has a fixed size of 1024. More tags than that open at once
+			// throw IndexOutOfRangeException, which Draw does not catch.
 			HTMLTag[] HTMLTagsOpen = new HTMLTag[1024];
 			int HTMLTagsOpenCount = 0;
 
@@ -541,6 +540,9 @@ namespace melveTo
 								break;
 							}
 						}
+						// Closed tags at the top of the stack are popped.
+						while ((HTMLTagsOpenCount > 0) && (HTMLTagsOpen[HTMLTagsOpenCount - 1].Tagname == HTMLTag.TagName.Noname))
+							HTMLTagsOpenCount--;
 					}
 
 					// Выставляем значения, относящиеся к цвету, шрифтам, выравнивания для следующего blocка текста-слов
@@ -582,8 +584,8 @@ namespace melveTo
 
 					int pos;
 					// An opening link uses its own colour, or ColorDefaultLink when it has none.
-					// Otherwise the colour comes from the nearest earlier tag that set a colour
-					// and is still open.
+					// Otherwise the colour comes from the nearest earlier tag that set a colour,
+					// or is an open link, and is still open.
 					if ((htmltag.Tagname == HTMLTag.TagName.A) && (htmltag.OpenTag))
 					{
 						if (htmltag.ColorIsSet) color = htmltag.Color;
@@ -592,9 +594,10 @@ namespace melveTo
 					else
 					{
 						pos = i;
-						while ((pos >= 0) && ((HTMLTags[pos].ColorIsSet == false) || (HTMLTags[pos].Tagname == HTMLTag.TagName.Noname)))
+						while ((pos >= 0) && (((HTMLTags[pos].ColorIsSet == false) && !((HTMLTags[pos].Tagname == HTMLTag.TagName.A) && HTMLTags[pos].OpenTag)) || (HTMLTags[pos].Tagname == HTMLTag.TagName.Noname)))
 							pos--;
 						if (pos < 0) color = ColorDefaultText;
+						else if (!HTMLTags[pos].ColorIsSet) color = ColorDefaultLink;
 						else color = HTMLTags[pos].Color;
 					}
 
@@ -1022,9 +1025,9 @@ namespace melveTo
 					htmltext = Regex.Replace(htmltext, @"<[ncf](\s[^<]*>|>)", "", RegexOptions.IgnoreCase);
 					htmltext = Regex.Replace(htmltext, @"<br[^<]*>", "<n>", RegexOptions.IgnoreCase);
 					htmltext = Regex.Replace(htmltext, @"<(/?)center([^<]*)>", "<$1c$2>", RegexOptions.IgnoreCase);
-					htmltext = Regex.Replace(htmltext, @"<(/?)span([^<]*)>", "<$1f$2>", RegexOptions.IgnoreCase);
-					htmltext = Regex.Replace(htmltext, @"<[^abuincpsf/][^<]*>", "", RegexOptions.IgnoreCase);
-					htmltext = Regex.Replace(htmltext, @"</[^abuicpsf][^<]*>", "", RegexOptions.IgnoreCase);
+					htmltext = Regex.Replace(htmltext, @"<(/?)(?:span|font)([^<]*)>", "<$1f$2>", RegexOptions.IgnoreCase);
+					htmltext = Regex.Replace(htmltext, @"<(?![abuincpsf][\s>]|/)[^<]*>", "", RegexOptions.IgnoreCase);
+					htmltext = Regex.Replace(htmltext, @"</(?![abuicpsf][\s>])[^<]*>", "", RegexOptions.IgnoreCase);
 					htmltext = Regex.Replace(htmltext, @"\s+", " ");
 					htmltext = htmltext.Replace("&nbsp;", '\xa0'.ToString());
 					htmltext = Regex.Replace(htmltext, @" (</?[abuincpsf][^<]*>) ", " $1", RegexOptions.IgnoreCase);
@@ -1522,6 +1525,8 @@ namespace melveTo
 									break;
 								}
 							}
+							while ((HTMLTagsOpenCount > 0) && (HTMLTagsOpen[HTMLTagsOpenCount - 1].Tagname == HTMLTag.TagName.Noname))
+								HTMLTagsOpenCount--;
 						}
 
 						// Выставляем значения, относящиеся к шрифтам и выравниванию для следующего блока текста-слов

@@ -161,6 +161,7 @@ namespace melveTo {
 			} else {
 				control.Top = gTopBar.Height;
 				gScrollBar.Visible = false;
+				gScrollBar.PageTop = 0;
 			}
 		}
 
@@ -487,6 +488,7 @@ namespace melveTo {
 			// The link target is handed to the shell, which opens it with its default handler.
 			proc.StartInfo = new ProcessStartInfo(e.Href);
 			proc.Start();
+			proc.Dispose();
 		}
 
 		void GWRecordControl_Resize(object sender, EventArgs e) {

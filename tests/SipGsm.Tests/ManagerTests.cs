@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -88,6 +89,11 @@ namespace SipGsm.Tests
 					Ui.Raise(menu, "OnItemChange", tab);
 					Assert.Equal(texts[tab], Ui.Find<GWHTMLLabel>(Ui.Page(form)).Text);
 				}
+				// tabs given anew are hit where they are drawn, the last one ending at the row's end
+				menu.Items = new[] { "Tab", "Other" };
+				Rectangle[] hits = Ui.Field<Rectangle[]>(menu, "menuCoors");
+				Assert.Equal(2, hits.Length);
+				Assert.InRange(hits[1].Right, menu.Width - 21, menu.Width - 19);
 
 				Ui.Click(Ui.Page(form), Lang.ButtonClose);
 				Assert.True(form.IsDisposed || !form.Visible);
@@ -157,6 +163,43 @@ namespace SipGsm.Tests
 				bar.Scroll(5000);
 				Assert.Equal(top, page.Top);
 			}
+		}
+
+		[Fact]
+		public void MarkupDrawsItsOwnTagsAndLinksInTheLinkColour()
+		{
+			// a tag that is not one of the label's own draws its text as plain
+			using (Bitmap plain = Draw("<html>word</html>"), wrapped = Draw("<html><body>word</body></html>"))
+			{
+				Assert.True(Enumerable.Range(0, plain.Width).All(x => Enumerable.Range(0, plain.Height).All(y => plain.GetPixel(x, y) == wrapped.GetPixel(x, y))));
+			}
+			// the words of a link after a tag inside it keep the link colour
+			using (Bitmap link = Draw("<html><a href=\"x\">one <b>two</b> three</a></html>"))
+			{
+				Assert.False(Enumerable.Range(0, link.Width).Any(x => Enumerable.Range(0, link.Height).Any(y => link.GetPixel(x, y).R > 150 && link.GetPixel(x, y).B < 100)));
+				Assert.True(Enumerable.Range(0, link.Width).Any(x => Enumerable.Range(0, link.Height).Any(y => link.GetPixel(x, y).B > 150 && link.GetPixel(x, y).R < 100)));
+			}
+		}
+
+		/// <summary>
+		/// Text in red, links in blue, on white.
+		/// </summary>
+		private static Bitmap Draw(string text)
+		{
+			Bitmap bitmap = new Bitmap(300, 40);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+			{
+				graphics.Clear(Color.White);
+				LinkText layout = new LinkText();
+				layout.Graphics = graphics;
+				layout.Font = new Font("Tahoma", 8.25f);
+				layout.Rectangle = new Rectangle(1, 1, 298, 38);
+				layout.ColorDefaultText = Color.Red;
+				layout.ColorDefaultLink = Color.Blue;
+				layout.Text = text;
+				layout.Draw();
+			}
+			return bitmap;
 		}
 
 		private static string ReadShared(string path)
