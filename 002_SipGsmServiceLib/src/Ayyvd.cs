@@ -320,9 +320,9 @@ namespace SipGsmServiceLib
 					}
 				}
 		
-				// Writes are serialized on the writer itself, separately from the open and close
-				// lock.
-				lock(m_LogWriter)
+				// Writes take the open and close lock too, so a reopen at a day change never
+				// closes the writer under a write.
+				lock(m_LockObject)
 				{
 					m_LogWriter.WriteLine(formatted, args);
 					m_LogWriter.Flush();                
@@ -372,10 +372,13 @@ namespace SipGsmServiceLib
 
 		public static void CloseLog()
 		{
-			if(m_Log != null)
+			lock(m_LockObject)
 			{
-				m_Log.CloseLog();
-				m_Log = null;
+				if(m_Log != null)
+				{
+					m_Log.CloseLog();
+					m_Log = null;
+				}
 			}
 		}
 	}
@@ -416,10 +419,13 @@ namespace SipGsmServiceLib
 
 		public static void CloseLog()
 		{
-			if(m_Log != null)
+			lock(m_LockObject)
 			{
-				m_Log.CloseLog();
-				m_Log = null;
+				if(m_Log != null)
+				{
+					m_Log.CloseLog();
+					m_Log = null;
+				}
 			}
 		}
 	}
@@ -460,10 +466,13 @@ namespace SipGsmServiceLib
 
 		public static void CloseLog()
 		{
-			if(m_Log != null)
+			lock(m_LockObject)
 			{
-				m_Log.CloseLog();
-				m_Log = null;
+				if(m_Log != null)
+				{
+					m_Log.CloseLog();
+					m_Log = null;
+				}
 			}
 		}
 	}

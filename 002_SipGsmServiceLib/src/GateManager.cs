@@ -60,17 +60,11 @@ namespace SipGsmServiceLib
 		}
 
 		/// <summary>
-		/// The library is freed before the worker stops, so no new callbacks are queued while the
-		/// thread is being joined.
+		/// The worker stops before the library is freed, so it never calls into a freed library.
 		/// </summary>
 		public void Dispose ()
 		{
-			// Close the library
 			try {
-				m_log.Write ("Dispose -- closing library...");
-				GatewayHelper.FreeLib ();
-				m_log.Write ("Dispose -- closed.");
-
 				// Stop thread
 				m_log.Write ("Dispose -- stopping thread...");
 				m_stop = true;
@@ -80,6 +74,11 @@ namespace SipGsmServiceLib
 					m_thread = null;
 				}
 				m_log.Write ("Dispose -- stopped.");
+
+				// Close the library
+				m_log.Write ("Dispose -- closing library...");
+				GatewayHelper.FreeLib ();
+				m_log.Write ("Dispose -- closed.");
 			} catch (Exception ex) {
 				m_log.Write ("Dispose -- EXCEPTION:\n" + ex);
 			}
@@ -626,6 +625,7 @@ namespace SipGsmServiceLib
 								if (usedChannels > m_maxChannels) {
 									m_log.Write ("CheckGates -- closing full gate with imei '" + gate.Imei + "'...");
 									StopGate (gate);
+									usedChannels--;
 									m_log.Write ("CheckGates -- closed.");
 								}
 							}

@@ -439,7 +439,8 @@ namespace SipGsmServiceLib
         /// Every file in the config directory is tried. Only files with a "profile" root that has
         /// both "sip" and "modem" children pass LoadOld, so files already in the new format are
         /// skipped. Each converted file is rewritten under its name without extension, so a file
-        /// named "x.xml" produces a new file "x" and the old one stays.
+        /// named "x.xml" produces a new file "x" and the old one stays; it is not converted again
+        /// once "x" exists, so later changes to "x" are kept.
         /// </summary>
         static public void ConvertOldConfigs()
         {
@@ -449,7 +450,8 @@ namespace SipGsmServiceLib
                 // A fresh object is used for each file so values from one file never leak into the
                 // next.
                 SipGsmConfig config = new SipGsmConfig();
-                if (config.LoadOld(files[i]))
+                if (config.LoadOld(files[i]) && !(Path.HasExtension(files[i])
+                    && File.Exists(Path.Combine(CommonSettings.BaseCfgDir, config.Imei))))
                 {
                     config.Save_101029();
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -210,6 +211,60 @@ namespace SipGsm.Tests
 				Assert.Equal(EAMode.L01_Product, wizard.Mode);
 				Assert.False(wizard.Button("btnBack").Visible);
 			}
+		}
+	
+		[Fact]
+		public void ChoicePagesFollowTheProductGiven()
+		{
+			using (L01_Product l01 = new L01_Product())
+			{
+				AProductInfo[] products = { new AProductInfo { Name = "One" }, new AProductInfo { Name = "Two" } };
+				l01.SubProductsInfo = products;
+				// null keeps the buttons, so a click on one still picks its product
+				l01.SubProductsInfo = null;
+				ORadioButton second = l01.Controls.OfType<ORadioButton>().Single(r => r.Text == "Two");
+				second.Checked = true;
+				Ui.Raise(second, "OnCheckedChanged", second, EventArgs.Empty);
+				Assert.Same(products[1], l01.SelectedProduct);
+			}
+			using (L02_AttachMode l02 = new L02_AttachMode())
+			{
+				ORadioButton computer = Ui.Field<ORadioButton>(l02, "rComp");
+				computer.Checked = true;
+				Ui.Raise(computer, "OnCheckedChanged", computer, EventArgs.Empty);
+				Assert.Equal(EARegType.Computer, l02.SelectedRegType);
+				// a new product asks for the choice again, and shows none made
+				l02.ActivatedProductInfo = new AProductInfo();
+				Assert.Equal(EARegType.None, l02.SelectedRegType);
+				Assert.False(computer.Checked);
+			}
+		}
+
+		[Fact]
+		public void HiddenButtonBoxDrawsOnItsParentWhereItStands()
+		{
+			using (Form form = new Form())
+			{
+				Panel parent = new Panel { Size = new Size(300, 100), BackColor = Color.White, Parent = form };
+				OButtonEdit edit = new OButtonEdit { Bounds = new Rectangle(100, 40, 100, 20), DrawInvisible = true, Parent = parent };
+				edit.Visible = false;
+				form.Show();
+				using (Bitmap bitmap = new Bitmap(300, 100))
+				{
+					parent.DrawToBitmap(bitmap, new Rectangle(0, 0, 300, 100));
+					Assert.Equal(0, Dark(bitmap, new Rectangle(0, 0, 100, 40)));
+					Assert.NotEqual(0, Dark(bitmap, new Rectangle(183, 41, 16, 18)));
+				}
+			}
+		}
+
+		private static int Dark(Bitmap bitmap, Rectangle area)
+		{
+			int count = 0;
+			for (int x = area.Left; x < area.Right; x++)
+				for (int y = area.Top; y < area.Bottom; y++)
+					if (bitmap.GetPixel(x, y).GetBrightness() < 0.5f) count++;
+			return count;
 		}
 	}
 }

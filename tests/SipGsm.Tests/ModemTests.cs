@@ -132,6 +132,15 @@ namespace SipGsm.Tests
 			SipGsmConfig config = new SipGsmConfig();
 			Assert.True(config.Load_101029(converted));
 			Assert.Equal("old.example.test", config.SIP_Domain);
+
+			// the old file stays beside the new one, and a later start keeps what was changed since
+			config.SIP_Domain = "new.example.test";
+			Assert.True(config.Save_101029());
+			manager = new GateManager();
+			manager.Init();
+			manager.Dispose();
+			Assert.True(config.Load_101029(converted));
+			Assert.Equal("new.example.test", config.SIP_Domain);
 		}
 
 		[Fact]

@@ -6,6 +6,7 @@ using SipGsmServiceLib;
 using SipGsmServiceLib.Objects;
 using SipGsmServiceLib.Other;
 using SipGsmServiceLib.Remoting;
+using SipGsmServiceLib.Tcp;
 using Xunit;
 
 namespace SipGsm.Tests
@@ -63,6 +64,37 @@ namespace SipGsm.Tests
 		{
 			LXmlFile file = new LXmlFile();
 			Assert.NotEqual(0, file.LoadFromArray(System.Text.Encoding.UTF8.GetBytes("not a licence"), Crypt.GetMD5("code")));
+		}
+	
+		[Fact]
+		public void LoadedLanguageIsReported()
+		{
+			Directory.CreateDirectory(CommonSettings.LangDirectory);
+			string file = Path.Combine(CommonSettings.LangDirectory, "Eng.xml");
+			File.WriteAllText(file, "<languagefile version=\"1\" lang=\"eng\" language=\"English\"></languagefile>");
+			try
+			{
+				Settings.LoadLanguages();
+				Assert.Equal("eng", Settings.CurrentLanguage.ToLower());
+				Assert.Equal(LangHash.ELanguage.Eng, LangHash.CurrentLanguage);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void StoppedListenerFreesItsPort()
+		{
+			int port = Stubs.FreePort();
+			TcpSocketListener listener = new TcpSocketListener();
+			listener.LocalPort = port;
+			listener.Start();
+			listener.Stop();
+			System.Net.Sockets.TcpListener again = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, port);
+			again.Start();
+			again.Stop();
 		}
 	}
 }

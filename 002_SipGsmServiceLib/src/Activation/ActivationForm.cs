@@ -39,6 +39,7 @@ namespace SipGsmServiceLib.Activation
     private string m_LangPref = "activation."; 
     private Image m_EmptyPic = new Bitmap(1, 1);
     private PrivateFontCollection pfc = new PrivateFontCollection();
+    private ArrayList m_FontData = new ArrayList();
     private int m_LanvariaProductCode = 0;
     private int m_LanvariaProductType = 0;
     private string m_LanvariaProductName = "";
@@ -115,6 +116,9 @@ namespace SipGsmServiceLib.Activation
         {
           components.Dispose();
         }
+        // The font memory must outlive the collection that draws from it.
+        pfc.Dispose();
+        foreach (IntPtr data in m_FontData) Marshal.FreeCoTaskMem(data);
       }
       base.Dispose( disposing );
 		}
@@ -354,8 +358,8 @@ namespace SipGsmServiceLib.Activation
       DrawAuthLogo(e.Graphics);
     }
     /// <summary>
-    /// Each embedded font is copied into unmanaged memory for AddMemoryFont. A missing resource is
-    /// skipped.
+    /// Each embedded font is copied into unmanaged memory for AddMemoryFont, which is kept until the
+    /// form is disposed. A missing resource is skipped.
     /// </summary>
     private void LoadFont()
     {
@@ -373,7 +377,7 @@ namespace SipGsmServiceLib.Activation
         Marshal.Copy(fontdata, 0, data, fontLength);
         pfc.AddMemoryFont(data, fontLength);
         str.Close();
-        Marshal.FreeCoTaskMem(data);
+        m_FontData.Add(data);
       }
 
       stext = "SipGsmServiceLib._EmbeddedResources.GOTHICB.TTF";
@@ -387,7 +391,7 @@ namespace SipGsmServiceLib.Activation
         Marshal.Copy(fontdata, 0, data, fontLength);
         pfc.AddMemoryFont(data, fontLength);
         str.Close();
-        Marshal.FreeCoTaskMem(data);
+        m_FontData.Add(data);
       }
     }
     private void DrawAuthLogo(Graphics g)

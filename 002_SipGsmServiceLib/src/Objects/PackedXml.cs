@@ -294,7 +294,7 @@ namespace SipGsmServiceLib.Objects
 
 					if(key_node.ToLower() != last_node.ToLower())
 					{
-						if(key_node.StartsWith(last_node))
+						if(last_node == "" || key_node.StartsWith(last_node + "."))
 						{
 							// такой же узел, но есть продолжение на следующей строчке
 							string tail = key_node.Remove(0, last_node.Length);
@@ -308,7 +308,7 @@ namespace SipGsmServiceLib.Objects
 							}
 							last_node = key_node;
 						}
-						else if(last_node.StartsWith(key_node))
+						else if(last_node.StartsWith(key_node + "."))
 						{
 							// строчка принадлежит родительскому узлу
 							string tail = last_node.Remove(0, key_node.Length);

@@ -110,6 +110,7 @@ namespace SipGsmServiceLib.Other
             {
                 LoadRegistrySettings();
                 LoadLanguages();
+                m_Language = LangHash.CurrentLanguageCode;
             }
 			catch(Exception ex) 
 			{ 

@@ -35,21 +35,25 @@ namespace SipGsmServiceLib.Other
         /// </summary>
         public static ManualResetEvent GetEvent(bool state)
         {
-            ManualResetEvent retEvent;
+            ManualResetEvent retEvent = null;
 
-            //wait untill queue have items
-            m_internalEvent.WaitOne();
-
-            // Another thread can empty the pool between the wait above and this lock, so Pop is
-            // still done under the lock.
-            lock (m_FreeEvents)
+            while (retEvent == null)
             {
-                retEvent = m_FreeEvents.Pop();
+                //wait untill queue have items
+                m_internalEvent.WaitOne();
 
-                //если в очереди не осталось событий - блокируе доступ
-                if (m_FreeEvents.Count < 1)
+                // Another thread can empty the pool between the wait above and this lock, so the
+                // count is checked again under the lock, and an empty pool is waited for again.
+                lock (m_FreeEvents)
                 {
-                    m_internalEvent.Reset();
+                    if (m_FreeEvents.Count > 0)
+                        retEvent = m_FreeEvents.Pop();
+
+                    //если в очереди не осталось событий - блокируе доступ
+                    if (m_FreeEvents.Count < 1)
+                    {
+                        m_internalEvent.Reset();
+                    }
                 }
             }
 

@@ -117,10 +117,14 @@ namespace SipGsmServiceLib.Other
                     // Fallback order: requested file, then Eng.xml, then Rus.xml; if none exists,
                     // ReloadFromFile returns FileNotFound and the old texts stay loaded.
                     path = Path.Combine(CommonSettings.LangDirectory, ELanguage.Eng.ToString() + ".xml");
+                    lang = ELanguage.Eng;
+                    slang = lang.ToString();
                 }
                 if (File.Exists(path) == false)
                 {
                     path = Path.Combine(CommonSettings.LangDirectory, ELanguage.Rus.ToString() + ".xml");
+                    lang = ELanguage.Rus;
+                    slang = lang.ToString();
                 }
 
                 ELoadResult res = LangHash.ReloadFromFile(lang, path);
@@ -397,7 +401,10 @@ namespace SipGsmServiceLib.Other
 
             // A null key throws here, and an item stored with a null value returns the default
             // like a missing one.
-            string val = m_CurrentText[key.ToLower()] as string;
+            string val;
+            // Reload clears and refills the table under SyncRoot, so the read waits for it.
+            lock (m_CurrentText.SyncRoot)
+                val = m_CurrentText[key.ToLower()] as string;
             if (val == null)
             {
                 return def;

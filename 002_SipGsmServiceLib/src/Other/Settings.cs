@@ -160,6 +160,7 @@ namespace SipGsmServiceLib.Other
                     }
                 }
             }
+            m_Language = LangHash.CurrentLanguageCode;
         }
 
         private static void ReadConfigLanguage()

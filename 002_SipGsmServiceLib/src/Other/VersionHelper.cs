@@ -368,8 +368,8 @@ namespace SipGsmServiceLib.Other
                         for (int idx = 0; idx < savedCookies.Count; idx++)
                         {
                             // Each saved entry is {name, raw Set-Cookie text}. Only the first
-                            // three attributes after name=value are parsed, and only "path" among
-                            // them is used.
+                            // three attributes after name=value are parsed, those without a value
+                            // are skipped, and only "path" among them is used.
                             object[] data = savedCookies[idx] as object[];
                             string headerS = data[1] as string;
                             string[] cookiesValue = headerS.Split(new char[] { ';' });
@@ -377,17 +377,17 @@ namespace SipGsmServiceLib.Other
                             string cookieValue = cookiesValue[0].Split(new char[] { '=' })[1];
                             // определим доп. атрибуты
                             string[,] attributes = new string[3, 2];
-                            if (cookiesValue.Length > 1)
+                            if (cookiesValue.Length > 1 && cookiesValue[1].Contains("="))
                             {
                                 attributes[0, 0] = cookiesValue[1].Split(new char[] { '=' })[0];
                                 attributes[0, 1] = cookiesValue[1].Split(new char[] { '=' })[1];
                             }
-                            if (cookiesValue.Length > 2)
+                            if (cookiesValue.Length > 2 && cookiesValue[2].Contains("="))
                             {
                                 attributes[1, 0] = cookiesValue[2].Split(new char[] { '=' })[0];
                                 attributes[1, 1] = cookiesValue[2].Split(new char[] { '=' })[1];
                             }
-                            if (cookiesValue.Length > 3)
+                            if (cookiesValue.Length > 3 && cookiesValue[3].Contains("="))
                             {
                                 attributes[2, 0] = cookiesValue[3].Split(new char[] { '=' })[0];
                                 attributes[2, 1] = cookiesValue[3].Split(new char[] { '=' })[1];
@@ -529,8 +529,10 @@ namespace SipGsmServiceLib.Other
 
         static void RespCallback(IAsyncResult asyncResult)
         {
-            // This branch is also reached when the timer has already aborted the request and
-            // cleared m_CR.
+            // The timer has already reported the timeout of a request it aborted.
+            if (m_IsAlreadyExited)
+                return;
+            // This branch is reached when m_CR has been cleared.
             if (m_IsAlreadyExited || m_CR == null)
             {
                 StopTimer();
@@ -676,6 +678,8 @@ namespace SipGsmServiceLib.Other
                             for (; location.StartsWith(@"./"); location = location.Remove(0, 2)) ;
                             location = location.TrimStart(new char[] { '/' });
                             {
+                                // An address without a path gets its root, so the host is kept.
+                                if (relPath.IndexOf('/', relPath.IndexOf("://") + 3) < 0) relPath += "/";
                                 // отрезаем последний путь
                                 string[] arp = relPath.Split('/');
                                 relPath = "";
@@ -773,6 +777,7 @@ namespace SipGsmServiceLib.Other
             catch (Exception ex)
             {
                 StopTimer();
+                CloseObjects(m_CR);
                 m_Log.Write(Name(), String.Format("EXCEPTION on read:\n{0}", ex.ToString()));
                 m_Result = EConnectResult.ErrorException;
                 Finish(); 
@@ -872,6 +877,7 @@ namespace SipGsmServiceLib.Other
                 rdr.Close();
                 dstream.Close();
 
+                StopTimer();
                 PrepareResponse(respT);
             }
             catch (Exception e)
@@ -887,8 +893,7 @@ namespace SipGsmServiceLib.Other
         /// <summary>
         /// Known names are matched only after startpos, the index of "charset" in the header. A
         /// startpos of -1 allows a match anywhere. Other names are read after '=' up to a
-        /// delimiter, and Encoding.GetEncoding throws on an unknown name; that exception is handled
-        /// by the caller's catch.
+        /// delimiter; an unknown name keeps defenc.
         /// </summary>
         static Encoding DefineCharset(string name, int startpos, Encoding defenc)
         {
@@ -945,7 +950,7 @@ namespace SipGsmServiceLib.Other
                     int spos = sposed - spose - 1;
                     string code = name.Substring(spose + 1, spos);
                     code = code.Trim(new char[] { '"', '\'', ' ' });
-                    resenc = Encoding.GetEncoding(code);
+                    try { resenc = Encoding.GetEncoding(code); } catch (ArgumentException) { }
                 }
             }
 
@@ -996,14 +1001,16 @@ namespace SipGsmServiceLib.Other
         }
 
         /// <summary>
-        /// The reply text is only logged. NewVersion becomes an empty string, and Result keeps
-        /// whatever value it already held.
+        /// The reply text is only logged. NewVersion becomes an empty string, and Result is
+        /// Success.
         /// </summary>
         static void PrepareResponse(string response)
         {
             m_Log.Write(Name(), "response: " + response);
             string newState = "";
             m_newVersion = newState;
+            m_Result = EConnectResult.Success;
+            m_ResultInfo = "";
             Finish();
         }
 

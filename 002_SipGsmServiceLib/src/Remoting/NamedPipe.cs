@@ -35,7 +35,9 @@ namespace SipGsmServiceLib.Remoting
 			IntPtr lpSecurityAttributes = IntPtr.Zero;
 			this.m_handle = NativeImport.CreateNamedPipe(name, dwOpenMode, dwPipeMode, nMaxInstances, nOutBufferSize, nInBufferSize, nDefaultTimeOut, lpSecurityAttributes);
 			uint lastError = NativeImport.GetLastError();
-			return this.m_handle.ToInt32() != -1;
+			if (this.m_handle.ToInt32() == -1)
+				this.m_handle = IntPtr.Zero;
+			return this.m_handle != IntPtr.Zero;
 		}
 		public bool ConnectToServer(string name)
 		{
@@ -51,7 +53,9 @@ namespace SipGsmServiceLib.Remoting
 			IntPtr hTemplateFile = IntPtr.Zero;
 			this.m_handle = NativeImport.CreateFile(name, dwDesiredAccess, dwShareMode, lpSecurityAttributes, dwCreationDisposition, dwFlagsAndAttributes, hTemplateFile);
 			uint lastError = NativeImport.GetLastError();
-			return this.m_handle.ToInt32() != -1;
+			if (this.m_handle.ToInt32() == -1)
+				this.m_handle = IntPtr.Zero;
+			return this.m_handle != IntPtr.Zero;
 		}
 		public bool WaitForClient()
 		{
@@ -63,6 +67,11 @@ namespace SipGsmServiceLib.Remoting
 			NativeOverlapped lpOverlapped = default(NativeOverlapped);
 			lpOverlapped.EventHandle = manualResetEvent.SafeWaitHandle.DangerousGetHandle();
 			bool result = NativeImport.ConnectNamedPipe(this.m_handle, ref lpOverlapped);
+			// A client that connected before the call gives 535, and the event is never signalled.
+			if (!result && NativeImport.GetLastError() == 535u)
+			{
+				return true;
+			}
 			if (!result && NativeImport.GetLastError() != 997u && NativeImport.GetLastError() != 535u)
 			{
 				return false;

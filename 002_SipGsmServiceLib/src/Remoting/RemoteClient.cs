@@ -97,7 +97,7 @@ namespace SipGsmServiceLib.Remoting
                 strCommand = msg.Text.Substring(0, nCommandEnd);
                 if (msg.Text.Length > "\r\n".Length + nCommandEnd)
                 {
-                    strParam = msg.Text.Substring(nCommandEnd);
+                    strParam = msg.Text.Substring(nCommandEnd + "\r\n".Length);
                 }
             }
             else
@@ -226,7 +226,9 @@ namespace SipGsmServiceLib.Remoting
 
             IPAddress listenAddress = IPAddress.Loopback;
 
-            IPAddress.TryParse(CommonSettings.ServerHost, out listenAddress);
+            // A host that is not a literal address leaves the loopback address.
+            if (!IPAddress.TryParse(CommonSettings.ServerHost, out listenAddress))
+                listenAddress = IPAddress.Loopback;
 
             while (true)
             {

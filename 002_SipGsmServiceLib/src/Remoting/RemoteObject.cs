@@ -161,6 +161,8 @@ namespace SipGsmServiceLib.Remoting
 		{
 			WriteLog("ReceiveProc -- started");
 			byte[]       rcvbuff  = new byte[4096];
+			// One decoder for the whole stream keeps a character split between two receives.
+			Decoder      decoder  = Encoding.UTF8.GetDecoder();
 			IAsyncResult rcvres   = null;
 			int          bytesRcv = -1;
 
@@ -190,7 +192,8 @@ namespace SipGsmServiceLib.Remoting
                     if (bytesRcv > 0)
                     {
                         WriteLog("ReceiveProc -- received " + bytesRcv + " bytes");
-                        string text = Encoding.UTF8.GetString(rcvbuff, 0, bytesRcv);
+                        char[] chars = new char[decoder.GetCharCount(rcvbuff, 0, bytesRcv)];
+                        string text = new string(chars, 0, decoder.GetChars(rcvbuff, 0, bytesRcv, chars, 0));
                         ProcessReceived(text);
                     }
                 }
@@ -236,6 +239,11 @@ namespace SipGsmServiceLib.Remoting
 				//находим конец полученного текста, если середина - выходим,
 				//если конец - собранные текста передаем функции которая формирует
 				//экземпляр сообщения и все это добавляем в очередь распознанных сообщений
+				// The end marker can be split between two pieces, so the buffered tail that could
+				// hold its start is moved to the front of this piece.
+				int back = Math.Min(m_RecvString.Length, "msg_end".Length - 1);
+				text = m_RecvString.Substring(m_RecvString.Length - back) + text;
+				m_RecvString = m_RecvString.Remove(m_RecvString.Length - back);
 				int eidx = text.IndexOf("msg_end");
 				if (eidx == -1)
 				{

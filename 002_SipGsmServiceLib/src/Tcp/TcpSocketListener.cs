@@ -62,7 +62,8 @@ namespace SipGsmServiceLib.Tcp
             m_Running = false;
             TcpLog.Write(string.Format("TCP {0}. Wait for can stop...", m_Name));
             // Waits up to 10 seconds for the listener to signal it is listening; if the wait times
-            // out, only the log line and the cleared flag take effect.
+            // out, only the log line and the cleared flag take effect. Closing the listening
+            // socket ends the Accept that the thread is blocked in.
             if (m_StartEvent.WaitOne(10000, false) == true)
             {
                 TcpLog.Write(string.Format("TCP {0}. Stopping...", m_Name));
@@ -70,6 +71,10 @@ namespace SipGsmServiceLib.Tcp
                 if (m_TCPserver != null)
                 {
                     m_TCPserver.Stop();
+                }
+                if (m_ListenerSocket != null)
+                {
+                    m_ListenerSocket.Close();
                 }
             }
         }
@@ -90,8 +95,8 @@ namespace SipGsmServiceLib.Tcp
                 // Signal that listening has started
                 m_StartEvent.Set();
 
-                // The flag is read only after Accept returns, so after Stop the loop ends once the
-                // next connection arrives.
+                // The flag is read only after Accept returns; Stop closes the socket, which ends the
+                // Accept.
                 while (m_Running)
                 {
                     // Accept a conenction
@@ -106,6 +111,10 @@ namespace SipGsmServiceLib.Tcp
             catch (SocketException se)
             {
                 TcpLog.Write(string.Format("TCP {0}. SocketException: {1}", m_Name, se.ToString()));
+            }
+            if (m_ListenerSocket != null)
+            {
+                m_ListenerSocket.Close();
             }
             TcpLog.Write(string.Format("TCP {0}. Listener exited!", m_Name));
         }

@@ -526,7 +526,7 @@ namespace SipGsmServiceLib.Activation.Components
                     btn = new OButton();
 					// Matches on the enum name that ToString returns, so the keys must be
 					// DialogResult values.
-					if (oState.Key.ToString() == "Ok")
+					if (oState.Key.ToString() == "OK")
 						btn = btnOk;
 					else if (oState.Key.ToString() == "Cancel")
 						btn = btnCancel;

@@ -22,6 +22,7 @@ namespace SipGsmServiceLib.Activation.Components
 
 		private TextBox txt;
 		private bool m_IsMouseDown;
+		private bool m_PressedOnButton;
 		private bool m_IsHovered;
 
 		private int LeftMargin = 2;
@@ -329,6 +330,8 @@ namespace SipGsmServiceLib.Activation.Components
 			}
 
 			Rectangle rect = GetButtonRect();
+			// client is in parent coordinates when the hidden control is drawn on its parent.
+			rect.Offset(client.Location);
 
 			Brush b1 = null;
 			if (m_IsMouseDown)
@@ -492,9 +495,9 @@ namespace SipGsmServiceLib.Activation.Components
 			Rectangle rect = GetButtonRect();
 			bool mouseover = rect.Contains(pt);
 
-			// Counts as pressed only while the left button is held over the button. It repaints
-			// only on a change, not on every move.
-			bool mousedown = (MouseButtons & MouseButtons.Left) != 0 && mouseover;
+			// Counts as pressed only while the left button, pressed on the button, is held over it.
+			// It repaints only on a change, not on every move.
+			bool mousedown = m_PressedOnButton && (MouseButtons & MouseButtons.Left) != 0 && mouseover;
 			if (m_IsMouseDown != mousedown || m_IsHovered != mouseover)
 			{
 				m_IsMouseDown = mousedown;
@@ -513,6 +516,7 @@ namespace SipGsmServiceLib.Activation.Components
 				{
 					Rectangle rect = GetButtonRect();
 					Point pt = new Point(e.X, e.Y);
+					m_PressedOnButton = rect.Contains(pt);
 					if (rect.Contains(pt))
 					{
 						CheckMouseOnButton(new Point(e.X, e.Y));
@@ -528,6 +532,7 @@ namespace SipGsmServiceLib.Activation.Components
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
+			m_PressedOnButton = false;
 
 			// Fires on release only if the press began on the button and the pointer stayed on it,
 			// since moving off or leaving clears m_IsMouseDown.

@@ -85,6 +85,8 @@ namespace SipGsmServiceLib.Activation.Components
 				e.Control.SizeChanged -= h_SizeChanged;
 
 				this.BoundsHash.Remove(e.Control);
+				// Recomputes the page height from the children that are left.
+				Control_VisibleChanged(this, EventArgs.Empty);
 			}
 
 			base.OnControlRemoved(e);

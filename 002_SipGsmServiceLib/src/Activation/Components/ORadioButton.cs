@@ -12,6 +12,7 @@ namespace SipGsmServiceLib.Activation.Components
 	public class ORadioButton : System.Windows.Forms.Control
 	{
 		private EventHandler OnCheckedChanged = null;
+		private Font m_DefaultFont = new Font("Tahoma", 12.0f, FontStyle.Regular, GraphicsUnit.Pixel);
 
 		public ORadioButton()
 		{
@@ -22,7 +23,7 @@ namespace SipGsmServiceLib.Activation.Components
 			// gBrushFore. The null checks below keep those instances.
 			this.ForeColor = Color.FromArgb(56, 52, 49);
 			// Setting Font runs AutoResize, so the width fits the text from the start.
-			this.Font = new Font("Tahoma", 12.0f, FontStyle.Regular, GraphicsUnit.Pixel);
+			this.Font = m_DefaultFont;
 
 			if(gBrushDisabled == null)
 				gBrushDisabled = new SolidBrush(m_DisabledColor);
@@ -52,6 +53,8 @@ namespace SipGsmServiceLib.Activation.Components
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose(disposing);
+			if (m_DefaultFont != null)
+				m_DefaultFont.Dispose();
 			if (gPenFore != null)
 				gPenFore.Dispose();
 			if (gBrushFore != null)

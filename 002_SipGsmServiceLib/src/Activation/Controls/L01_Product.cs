@@ -156,12 +156,13 @@ namespace SipGsmServiceLib.Activation.Controls
             {
                 return m_SubProductsInfo;
             }
-            // Assigning null keeps the existing radio buttons; any other array rebuilds them.
+            // Assigning null keeps the existing radio buttons and their array; any other array
+            // rebuilds them.
             set
             {
-                m_SubProductsInfo = value;
-                if (m_SubProductsInfo == null)
+                if (value == null)
                     return;
+                m_SubProductsInfo = value;
 
                 for (int i = 0; i < this.Controls.Count; i++)
                 {
@@ -169,6 +170,7 @@ namespace SipGsmServiceLib.Activation.Controls
                     if (r != null)
                     {
                         Controls.RemoveAt(i);
+                        r.Dispose();
                         // Step back after RemoveAt so the control shifted into slot i is not
                         // skipped.
                         i--;

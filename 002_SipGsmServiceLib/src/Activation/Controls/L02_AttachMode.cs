@@ -354,6 +354,7 @@ namespace SipGsmServiceLib.Activation.Controls
 				lblDongleErrorDescr.Visible = false;
 				m_SelectedRegType = EARegType.None;
 				m_SelectedDongleId9 = 0;
+				rComp.Checked = false;
 
 				// Replays the selection so the panel reappears and the wizard is told it cannot
 				// proceed, since the key id was just cleared.
