@@ -533,7 +533,7 @@ namespace SipGsmServiceLib.Other
             if (m_IsAlreadyExited)
                 return;
             // This branch is reached when m_CR has been cleared.
-            if (m_IsAlreadyExited || m_CR == null)
+            if (m_CR == null)
             {
                 StopTimer();
                 m_Log.Write(Name(), "Already exited web reques");

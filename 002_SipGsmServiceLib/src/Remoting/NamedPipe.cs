@@ -72,7 +72,7 @@ namespace SipGsmServiceLib.Remoting
 			{
 				return true;
 			}
-			if (!result && NativeImport.GetLastError() != 997u && NativeImport.GetLastError() != 535u)
+			if (!result && NativeImport.GetLastError() != 997u)
 			{
 				return false;
 			}

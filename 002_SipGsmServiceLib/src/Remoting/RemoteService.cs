@@ -543,7 +543,7 @@ namespace SipGsmServiceLib.Remoting {
             int idx= msg.Text.IndexOf("\r\n");
             if(idx >= 0) {
                 cmd= msg.Text.Substring(0, idx);
-                prm= msg.Text.Substring(idx + 2);
+                prm= msg.Text.Substring(idx + "\r\n".Length);
             }
             else {
                 cmd= msg.Text;
