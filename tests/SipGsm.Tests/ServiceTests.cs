@@ -93,7 +93,12 @@ namespace SipGsm.Tests
 			listener.Start();
 			listener.Stop();
 			System.Net.Sockets.TcpListener again = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, port);
-			again.Start();
+			// The socket is released once the listener's thread has left its Accept.
+			Assert.True(Modems.WaitFor(() =>
+			{
+				try { again.Start(); return true; }
+				catch (System.Net.Sockets.SocketException) { return false; }
+			}, 5000));
 			again.Stop();
 		}
 	}
