@@ -159,7 +159,7 @@ namespace melveTo
             // Spreads the leftover width over the gaps so the last tab ends at the menu's right
             // edge. For example, with width 700, text widths totalling 400 and 6 tabs: (660 - (400
             // + 120)) / 5 = 28.
-            menuMargin = (float)(menuWidth - (m_ItemsFullSize + m_Items.Length * 2 * menuPadding)) / (float)(m_Items.Length - 1);
+            menuMargin = (float)(menuWidth - (m_ItemsFullSize + m_Items.Length * 2 * menuPadding)) / (m_Items.Length - 1);
             // The gradients depend on the height, so they are rebuilt on every resize.
             if (gBrushBack != null)
                 gBrushBack.Dispose();

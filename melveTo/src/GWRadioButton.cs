@@ -151,7 +151,7 @@ namespace melveTo
 		/// Tests whether a point lies inside the ellipse that fills rect. For an 11x11 rect at the
 		/// origin, (5.5, 0) gives 0 + 1 = 1 and is inside. A zero width or height divides by zero.
 		/// </summary>
-		bool EllipceContaints(Rectangle rect, float x, float y)
+		bool EllipseContains(Rectangle rect, float x, float y)
 		{
 			float rx = rect.Width/2f;
 			float ry = rect.Height/2f;

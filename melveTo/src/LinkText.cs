@@ -258,7 +258,7 @@ namespace melveTo
 							et.Text = word;
                             et.Left = curleft;
                             et.Line = lines.Count - 1;
-                            et.Top = (float)((((float)m_LineHeight) * ((float)et.Line)) + Rectangle.Top);
+                            et.Top = m_LineHeight * et.Line + Rectangle.Top;
 							et.Width = wordwidth;
 							et.FontStyle = fontstyle;
 							et.FontFamily = fontfamily;
@@ -287,7 +287,7 @@ namespace melveTo
 								if (Easy.Text == " ")
 								{
 									spaceCount--;
-									curleft -= (float)Easy.Width;
+									curleft -= Easy.Width;
 									Easies.Remove(Easy);
 									cnt--;
 								}
@@ -299,7 +299,7 @@ namespace melveTo
 
 							// Формируем ширину и количество пробелов строки
 
-							lineJWidths.Add((float)(Rectangle.Right - curleft));
+							lineJWidths.Add(Rectangle.Right - curleft);
 							JSpacesInLines.Add(spaceCount);
 
 							// Формируем первые элементы-слова для новой строки
@@ -313,7 +313,7 @@ namespace melveTo
 							et.Text = word;
                             et.Left = curleft;
                             et.Line = lines.Count - 1;
-                            et.Top = (float)((((float)m_LineHeight) * ((float)et.Line)) + Rectangle.Top);
+                            et.Top = m_LineHeight * et.Line + Rectangle.Top;
                             et.Width = wordwidth;
 							et.FontStyle = fontstyle;
 							et.FontFamily = fontfamily;
@@ -343,7 +343,7 @@ namespace melveTo
 								et.Text = " ";
 								et.Left = curleft + 1f;
                                 et.Line = lines.Count - 1;
-                                et.Top = (float)((((float)m_LineHeight) * ((float)et.Line)) + Rectangle.Top);
+                                et.Top = m_LineHeight * et.Line + Rectangle.Top;
                                 et.Width = spacewidth;
 								et.FontStyle = fontstyle;
 								et.FontFamily = fontfamily;
@@ -381,7 +381,7 @@ namespace melveTo
 										{
 											spaceCount--;
 
-											curleft -= (float)Easy.Width;
+											curleft -= Easy.Width;
 											Easies.Remove(Easy);
 											cnt--;
 										}
@@ -396,7 +396,7 @@ namespace melveTo
 									if (curAlign == HTMLTag.TextAlign.Justify)
 										lineJWidths.Add(0f);
 									else
-										lineJWidths.Add((float)(Rectangle.Right - curleft));
+										lineJWidths.Add(Rectangle.Right - curleft);
 									JSpacesInLines.Add(spaceCount);
 									spaceCount = 0;
 									curleft = Rectangle.Left;
@@ -427,7 +427,7 @@ namespace melveTo
 											if (Easy.Text == " ")
 											{
 												spaceCount--;
-												curleft -= (float)Easy.Width;
+												curleft -= Easy.Width;
 												Easies.Remove(Easy);
 												cnt--;
 											}
@@ -437,7 +437,7 @@ namespace melveTo
 											}
 										}
 										// Формируем ширину и количество пробелов строки
-										lineJWidths.Add((float)(Rectangle.Right - curleft));
+										lineJWidths.Add(Rectangle.Right - curleft);
 										JSpacesInLines.Add(spaceCount);
 									}
 									spaceCount = 0;
@@ -458,7 +458,7 @@ namespace melveTo
 											if (Easy.Text == " ")
 											{
 												spaceCount--;
-												curleft -= (float)Easy.Width;
+												curleft -= Easy.Width;
 												Easies.Remove(Easy);
 												cnt--;
 											}
@@ -468,7 +468,7 @@ namespace melveTo
 											}
 										}
 										// Формируем ширину и количество пробелов строки
-										lineJWidths.Add((float)(Rectangle.Right - curleft));
+										lineJWidths.Add(Rectangle.Right - curleft);
 										JSpacesInLines.Add(spaceCount);
 									}
 									spaceCount = 0;
@@ -508,7 +508,7 @@ namespace melveTo
 								if (Easy.Text == " ")
 								{
 									spaceCount--;
-									curleft -= (float)Easy.Width;
+									curleft -= Easy.Width;
 									Easies.Remove(Easy);
 									cnt--;
 								}
@@ -523,7 +523,7 @@ namespace melveTo
 							if (curAlign == HTMLTag.TextAlign.Justify)
 								lineJWidths.Add(0f);
 							else
-								lineJWidths.Add((float)(Rectangle.Right - curleft));
+								lineJWidths.Add(Rectangle.Right - curleft);
 							JSpacesInLines.Add(spaceCount);
 							spaceCount = 0;
 							curleft = Rectangle.Left;
@@ -621,7 +621,7 @@ namespace melveTo
 				{
 					spaceCount--;
 
-					curleft -= (float)Easy.Width;
+					curleft -= Easy.Width;
 					Easies.Remove(Easy);
 					spcnt--;
 				}
@@ -633,7 +633,7 @@ namespace melveTo
 			if (curAlign == HTMLTag.TextAlign.Justify)
 				lineJWidths.Add(0f);
 			else
-				lineJWidths.Add((float)(Rectangle.Right - curleft));
+				lineJWidths.Add(Rectangle.Right - curleft);
 			JSpacesInLines.Add(spaceCount);
 
 			for (i = 0; i < Easies.Count; i++)
@@ -1269,7 +1269,7 @@ namespace melveTo
 								et.Text = word;
 	                            et.Left = curleft;
 	                            et.Line = lines.Count - 1;
-	                            et.Top = (float)((((float)m_LineHeight) * ((float)et.Line)) + Rectangle.Top);
+	                            et.Top = m_LineHeight * et.Line + Rectangle.Top;
 								et.Width = wordwidth;
 								et.FontStyle = fontstyle;
 								et.FontFamily = fontfamily;
@@ -1293,7 +1293,7 @@ namespace melveTo
 									{
 										spaceCount--;
 
-										curleft -= (float)Easy.Width;
+										curleft -= Easy.Width;
 										Easies.Remove(Easy);
 										cnt--;
 									}
@@ -1305,7 +1305,7 @@ namespace melveTo
 
 								// Формируем ширину и количество пробелов строки
 
-								lineJWidths.Add((float)(Rectangle.Right - curleft));
+								lineJWidths.Add(Rectangle.Right - curleft);
 								JSpacesInLines.Add(spaceCount);
 	                            spaceCount = 0;
 	                            curleft = Rectangle.Left;
@@ -1320,7 +1320,7 @@ namespace melveTo
 								et.Text = word;
 	                            et.Left = curleft;
 	                            et.Line = lines.Count - 1;
-	                            et.Top = (float)((((float)m_LineHeight) * ((float)et.Line)) + Rectangle.Top);
+	                            et.Top = m_LineHeight * et.Line + Rectangle.Top;
 	                            et.Width = wordwidth;
 								et.FontStyle = fontstyle;
 								et.FontFamily = fontfamily;
@@ -1347,7 +1347,7 @@ namespace melveTo
 									// does not affect wrapping, which uses only curleft.
 									et.Left = curleft;
 	                                et.Line = lines.Count - 1;
-	                                et.Top = (float)((((float)m_LineHeight) * ((float)et.Line)) + Rectangle.Top);
+	                                et.Top = m_LineHeight * et.Line + Rectangle.Top;
 	                                et.Width = spacewidth;
 									et.FontStyle = fontstyle;
 									et.FontFamily = fontfamily;
@@ -1382,7 +1382,7 @@ namespace melveTo
 											{
 												spaceCount--;
 
-												curleft -= (float)Easy.Width;
+												curleft -= Easy.Width;
 												Easies.Remove(Easy);
 												cnt--;
 											}
@@ -1397,7 +1397,7 @@ namespace melveTo
 										if (curAlign == HTMLTag.TextAlign.Justify)
 											lineJWidths.Add(0f);
 										else
-											lineJWidths.Add((float)(Rectangle.Right - curleft));
+											lineJWidths.Add(Rectangle.Right - curleft);
 										JSpacesInLines.Add(spaceCount);
 										spaceCount = 0;
 										curleft = Rectangle.Left;
@@ -1422,7 +1422,7 @@ namespace melveTo
 												{
 													spaceCount--;
 
-													curleft -= (float)Easy.Width;
+													curleft -= Easy.Width;
 													Easies.Remove(Easy);
 													cnt--;
 												}
@@ -1432,7 +1432,7 @@ namespace melveTo
 												}
 											}
 											// Формируем ширину и количество пробелов строки
-											lineJWidths.Add((float)(Rectangle.Right - curleft));
+											lineJWidths.Add(Rectangle.Right - curleft);
 											JSpacesInLines.Add(spaceCount);
 										}
 										spaceCount = 0;
@@ -1454,7 +1454,7 @@ namespace melveTo
 												{
 													spaceCount--;
 
-													curleft -= (float)Easy.Width;
+													curleft -= Easy.Width;
 													Easies.Remove(Easy);
 													cnt--;
 												}
@@ -1464,7 +1464,7 @@ namespace melveTo
 												}
 											}
 											// Формируем ширину и количество пробелов строки
-											lineJWidths.Add((float)(Rectangle.Right - curleft));
+											lineJWidths.Add(Rectangle.Right - curleft);
 											JSpacesInLines.Add(spaceCount);
 										}
 										spaceCount = 0;
@@ -1497,7 +1497,7 @@ namespace melveTo
 									{
 										spaceCount--;
 
-										curleft -= (float)Easy.Width;
+										curleft -= Easy.Width;
 										Easies.Remove(Easy);
 										cnt--;
 									}
@@ -1512,7 +1512,7 @@ namespace melveTo
 								if (curAlign == HTMLTag.TextAlign.Justify)
 									lineJWidths.Add(0f);
 								else
-									lineJWidths.Add((float)(Rectangle.Right - curleft));
+									lineJWidths.Add(Rectangle.Right - curleft);
 								JSpacesInLines.Add(spaceCount);
 								spaceCount = 0;
 								curleft = Rectangle.Left;
@@ -1579,7 +1579,7 @@ namespace melveTo
 					{
 						spaceCount--;
 
-						curleft -= (float)Easy.Width;
+						curleft -= Easy.Width;
 						Easies.Remove(Easy);
 						spcnt--;
 					}
@@ -1594,7 +1594,7 @@ namespace melveTo
 				if (curAlign == HTMLTag.TextAlign.Justify)
 					lineJWidths.Add(0f);
 				else
-					lineJWidths.Add((float)(Rectangle.Right - curleft));
+					lineJWidths.Add(Rectangle.Right - curleft);
 				JSpacesInLines.Add(spaceCount);
 
 				sm.Dispose();

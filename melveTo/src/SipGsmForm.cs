@@ -337,7 +337,6 @@ namespace melveTo {
 			e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
 
 			SipGsmGate gate = EditValue.Gate;
-			SipGsmConfig config = EditValue.Config;
 
 			string str;
 			// Without a gate only the combo caption is drawn.

@@ -189,7 +189,7 @@ namespace melveTo
 		/// <returns>length</returns>
 		public float CharLen(char c)
 		{
-			uint uc = (uint)c;
+			uint uc = c;
 			GetCharABCWidthsFloatW(hdc, uc,uc, ref lpABCF);
 			// A + B + C is the full advance width, including side bearings, in logical units of
 			// the selected font.
