@@ -203,7 +203,7 @@ namespace SipGsmServiceLib
 		public ESimState							State_SimState = ESimState.ESim_InvalidOrPin;
 		public EPinState							State_PinState = EPinState.EPin_Unready;
 		public string								State_SimNumber = "";
-		public bool									State_Runnning = false;
+		public bool									State_Running = false;
 		public bool									State_Down = false;
 		public bool									State_Available = false;
 		public string								State_IMEI = "";
@@ -263,7 +263,7 @@ namespace SipGsmServiceLib
 			to.State_Name = from.State_Name;
 			to.State_Operator = from.State_Operator;
 			to.State_PinState = from.State_PinState;
-			to.State_Runnning = from.State_Runnning;
+			to.State_Running = from.State_Running;
 			to.State_Signal = from.State_Signal;
 			to.State_SimNumber = from.State_SimNumber;
 			to.State_SimState = from.State_SimState;

@@ -648,7 +648,7 @@ namespace SipGsmServiceLib
 			}
 
 			object[] ret = new object[1];
-			ret[0] = (object)m_NeedShow;
+			ret[0] = m_NeedShow;
 			outparam = ret;
 			return true;
 		}
@@ -671,7 +671,7 @@ namespace SipGsmServiceLib
 				}
 			
 				object[] ret = new object[1];
-				ret[0] = (object)info;
+				ret[0] = info;
 				outparam = ret;
 				return true;
 			}
@@ -699,7 +699,7 @@ namespace SipGsmServiceLib
 				}
 			
 				object[] ret = new object[1];
-				ret[0] = (object)lic;
+				ret[0] = lic;
 				outparam = ret;
 				return true;
 			}
@@ -743,7 +743,7 @@ namespace SipGsmServiceLib
 				}
 			
 				object[] ret = new object[1];
-				ret[0] = (object)result_info;
+				ret[0] = result_info;
 				outparam = ret;
 				return true;				
 			}
@@ -786,7 +786,7 @@ namespace SipGsmServiceLib
 				}
 			
 				object[] ret = new object[1];
-				ret[0] = (object)result;
+				ret[0] = result;
 				outparam = ret;
 
 				m_worker_event.Set();
@@ -816,7 +816,7 @@ namespace SipGsmServiceLib
 				}
 			
 				object[] ret = new object[1];
-				ret[0] = (object)info;
+				ret[0] = info;
 				outparam = ret;
 				return true;
 			}
@@ -855,7 +855,7 @@ namespace SipGsmServiceLib
 				}
 
 				object[] ret = new object[1];
-				ret[0] = (object)error;
+				ret[0] = error;
 				outparam = ret;
 				return true;
 			}
@@ -900,7 +900,7 @@ namespace SipGsmServiceLib
 				}
 
 				object[] ret = new object[1];
-				ret[0] = (object)error;
+				ret[0] = error;
 				outparam = ret;
 				return true;
 			}
@@ -928,7 +928,7 @@ namespace SipGsmServiceLib
 				}
 			
 				object[] ret = new object[1];
-				ret[0] = (object)result;
+				ret[0] = result;
 				outparam = ret;
 				return true;
 			}

@@ -192,7 +192,7 @@ namespace SipGsmServiceLib.Other
 
         #endregion
 
-        #region Public Proterties
+        #region Public Properties
 
         public static String StartUpPath
         {
@@ -333,7 +333,7 @@ namespace SipGsmServiceLib.Other
 
         #endregion
 
-        #region Auxilary Methods
+        #region Auxiliary Methods
 
         /// <summary>
         /// Until this runs, every property returns the compiled-in defaults. Calling it again only

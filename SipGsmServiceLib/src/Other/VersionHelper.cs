@@ -336,7 +336,7 @@ namespace SipGsmServiceLib.Other
                 }
                 if (proxyUse)
                 {
-                    WebProxy proxy = new WebProxy(proxyAddress, (Int32)proxyPort);
+                    WebProxy proxy = new WebProxy(proxyAddress, proxyPort);
                     if (proxyUseAuth)
                     {
                         proxy.Credentials = new NetworkCredential(proxyLogin, proxyPass);

@@ -75,7 +75,7 @@ namespace SipGsmServiceLib.Remoting {
             gates= new SipGsmGate[] {};
 
             string text= null;
-            string send= (string)"get_modems" + "\r\n";
+            string send= "get_modems" + "\r\n";
 
             if(Request(send, out text)) {
                 if(text.StartsWith("ok")) {
@@ -115,7 +115,7 @@ namespace SipGsmServiceLib.Remoting {
                 return false;
             }
             string text= null;
-            string send= (string)"save_profile" + "\r\n" + sparam;
+            string send= "save_profile" + "\r\n" + sparam;
 
             if(Request(send, out text)) {
                 if(text.StartsWith("ok")) {
@@ -131,7 +131,7 @@ namespace SipGsmServiceLib.Remoting {
         /// </summary>
         public bool ApplyCurrent() {
             string text= null;
-            string send= (string)"apply_current" + "\r\n";
+            string send= "apply_current" + "\r\n";
 
             if(Request(send, out text)) {
                 if(text.StartsWith("ok")) {
@@ -149,7 +149,7 @@ namespace SipGsmServiceLib.Remoting {
             need= false;
 
             string text= null;
-            string send= (string)"need_show" + "\r\n";
+            string send= "need_show" + "\r\n";
 
             if(Request(send, out text)) {
                 if(text.StartsWith("ok")) {
@@ -178,7 +178,7 @@ namespace SipGsmServiceLib.Remoting {
         /// </summary>
         public bool Terminate() {
             string text= null;
-            string send= (string)"terminate_process" + "\r\n";
+            string send= "terminate_process" + "\r\n";
 
             if(Request(send, out text)) {
                 if(text.StartsWith("ok")) {
@@ -522,7 +522,7 @@ namespace SipGsmServiceLib.Remoting {
             }
             catch { /* NO-NOP */ }
             try {
-                sock.Close((int)CommonSettings.ConnectionTimeout);
+                sock.Close(CommonSettings.ConnectionTimeout);
             }
             catch { /* NO-NOP */ }
         }

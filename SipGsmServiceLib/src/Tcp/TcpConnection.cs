@@ -119,7 +119,7 @@ namespace SipGsmServiceLib.Tcp
 						case WaitHandle.WaitTimeout: // Время вышло
 							return EHttpConnectionResult.ResolveDomainTimeout;
 					}
-					iep = new IPEndPoint(addr,(int)conn.HostPort);
+					iep = new IPEndPoint(addr,conn.HostPort);
 					sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp); //"tcp" protocol
 					// The socket is published before the connect starts, so another thread can
 					// reach it and close it while the connect is still pending.
@@ -197,7 +197,7 @@ namespace SipGsmServiceLib.Tcp
 						case WaitHandle.WaitTimeout: // Время вышло
 							return EHttpConnectionResult.ResolveDomainTimeout;
 					}
-					iep = new IPEndPoint(addr,(int)conn.ProxyPort);
+					iep = new IPEndPoint(addr,conn.ProxyPort);
 					sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp); //"tcp" protocol
 					conn.sockActive = sock;
 					iaw = sock.BeginConnect(iep,null,null);
@@ -884,8 +884,8 @@ namespace SipGsmServiceLib.Tcp
 						if(curbyte == '\r' || curbyte == '\n')
 						{
 							// Отсекаем \r и \n
-							overallbuffer[overalllreaded-2] = (byte)0;
-							overallbuffer[overalllreaded-1] = (byte)0;
+							overallbuffer[overalllreaded-2] = 0;
+							overallbuffer[overalllreaded-1] = 0;
 							headerline = System.Text.Encoding.UTF8.GetString(overallbuffer,0,overalllreaded-2);
 							return EHttpConnectionResult.Success;
 						}
@@ -1091,7 +1091,7 @@ namespace SipGsmServiceLib.Tcp
 							// Growth doubles the buffer but never past length. Example: length
 							// 200000, buffer 65536, 70000 stored bytes needed, so the new size is
 							// min(200000, max(131072, 70000)) = 131072.
-							byte[] grown = new byte[(int)Math.Min((long)length, Math.Max((long)buffer.Length * 2, (long)(allreaded + writeoffset)))];
+							byte[] grown = new byte[(int)Math.Min(length, Math.Max((long)buffer.Length * 2, (long)(allreaded + writeoffset)))];
 							Array.Copy(buffer,0,grown,0,allreaded);
 							buffer = grown;
 						}
@@ -1245,7 +1245,7 @@ namespace SipGsmServiceLib.Tcp
 			if(content != null && contenttype != null && contenttype != "")
 			{
 				bool iscontenttype = false;
-				bool isconentlength = false;
+				bool iscontentlength = false;
 				for(int i = 0; i < headers.Count; i++)
 				{
 					string h = headers[i].ToLower();
@@ -1255,14 +1255,14 @@ namespace SipGsmServiceLib.Tcp
 					}
 					if(h.StartsWith("content-length"))
 					{
-						isconentlength = true;
+						iscontentlength = true;
 					}
 				}
 				if(!iscontenttype)
 				{
 					headers.Add(string.Format("Content-Type: {0}",contenttype));
 				}
-				if(!isconentlength)
+				if(!iscontentlength)
 				{
 					headers.Add(string.Format("Content-Length: {0}",content.Length));
 				}

@@ -253,7 +253,7 @@ namespace SipGsmServiceLib.Activation.Components
 		private bool m_Checked = false;
 
 
-		private bool EllipceContaints( Rectangle rect, float x, float y )
+		private bool EllipseContains( Rectangle rect, float x, float y )
 		{
 			float r = rect.Width/2.0f;
 			float r2 = rect.Height/2.0f;

@@ -53,7 +53,7 @@ namespace SipGsmServiceLib.Activation.Components
 					c = c.Parent;
 				}
 				while (!(c is Form) && (c.Parent != null));
-				SendMessage(c.Handle, (uint)161, (uint)2, (uint)0);
+				SendMessage(c.Handle, 161, 2, 0);
 			}
 			base.OnMouseMove(e);
 		}
