@@ -128,7 +128,7 @@ namespace SipGsmServiceLib.Activation.Components
 				// Null falls back to the shared 8.25 font rather than leaving the text box without
 				// one.
 				if (value != null) txt.Font = value;
-				else txt.Font = CGraphicA.GetFont(8.25f);
+				else txt.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 			}
 		}
 

@@ -14,7 +14,7 @@ namespace SipGsmServiceLib.Activation.Components
         /// <summary>
         /// The shadow is black at alpha 20, drawn offset by one pixel under the text.
         /// </summary>
-        private SolidBrush gBrushShadow = new SolidBrush(Color.FromArgb(20, 0, 0, 0));
+        private SolidBrush gBrushShadow = new SolidBrush(Color.FromArgb(Statics.ShadowAlpha, 0, 0, 0));
         private SolidBrush gBrushBack;
         private SolidBrush gBrushFore;
         private StringFormat gSFTrimming = new StringFormat();
@@ -31,7 +31,7 @@ namespace SipGsmServiceLib.Activation.Components
 			    ControlStyles.DoubleBuffer, true);
                 
             // The background is drawn at alpha 55 over the parent, not as a solid BackColor.
-            gBrushBack = new SolidBrush(Color.FromArgb(55, this.BackColor));
+            gBrushBack = new SolidBrush(Color.FromArgb(Statics.Alpha, this.BackColor));
             gBrushFore = new SolidBrush(this.ForeColor);
             // The underline marks the text as a link. OnMouseMove shows the hand cursor only while
             // the font keeps this style.
@@ -114,7 +114,7 @@ namespace SipGsmServiceLib.Activation.Components
         protected override void OnBackColorChanged(EventArgs e)
         {
             if (gBrushBack != null) gBrushBack.Dispose();
-            gBrushBack = new SolidBrush(Color.FromArgb(55, this.BackColor));
+            gBrushBack = new SolidBrush(Color.FromArgb(Statics.Alpha, this.BackColor));
             this.Invalidate();
 
             base.OnBackColorChanged(e);

@@ -21,7 +21,7 @@ namespace SipGsmServiceLib.Activation.Components
 
 			// Setting ForeColor runs OnForeColorChanged, which already creates gPenFore and
 			// gBrushFore. The null checks below keep those instances.
-			this.ForeColor = Color.FromArgb(56, 52, 49);
+			this.ForeColor = CGraphicA.ColorFore;
 			// Setting Font runs AutoResize, so the width fits the text from the start.
 			this.Font = m_DefaultFont;
 
@@ -240,7 +240,7 @@ namespace SipGsmServiceLib.Activation.Components
 		}
 
 		private bool m_AutoSize = true;
-		private Color m_ButtonColor = Color.FromArgb(23,107,167);
+		private Color m_ButtonColor = CGraphicA.ColorMain;
 		private Color m_DisabledColor = Color.FromArgb(240,241,245);
 		private Color m_DisabledForeColor = Color.DimGray;
 		private bool m_FillBackColor = true;

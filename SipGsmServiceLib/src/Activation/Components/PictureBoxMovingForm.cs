@@ -18,7 +18,7 @@ namespace SipGsmServiceLib.Activation.Components
 
 		public PictureBoxMovingForm() : base()
 		{
-			float fSize = 8.25f;
+			float fSize = CGraphicA.DefaultFontSize;
 			string fName = "Microsoft Sans Serif";
 			// 8.25 pt at 96 dpi: 8.25 × 96 / 72 = 11 px.
 			this.Font = new Font(fName, fSize * 96 / 72, GraphicsUnit.Pixel);

@@ -185,7 +185,7 @@ namespace SipGsmServiceLib.Activation.Controls
                     r.ButtonColor = CGraphicA.ColorMain;
                     r.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Left)
                                 | AnchorStyles.Right)));
-                    r.Font = CGraphicA.GetFont(8.25f);
+                    r.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
                     r.ForeColor = CGraphicA.ColorFore;
                     r.ButtonColor = CGraphicA.ColorBorder;
                     r.DisabledColor = Color.Gray;

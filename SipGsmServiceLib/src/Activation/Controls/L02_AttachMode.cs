@@ -51,8 +51,8 @@ namespace SipGsmServiceLib.Activation.Controls
 			SetLanguage();
 
 			lblH1.Font = CGraphicA.GetFont("Tahoma", 9, FontStyle.Bold);
-			rComp.Font = CGraphicA.GetFont(8.25f);
-			rDongle.Font = CGraphicA.GetFont(8.25f);
+			rComp.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
+			rDongle.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 			
 			// The dongle panel and all result labels stay hidden until the dongle option is chosen
 			// and a check is run.

@@ -56,8 +56,8 @@ namespace SipGsmServiceLib.Activation.Controls
 
             // These fonts replace the pixel fonts set by the designer in InitializeComponent.
             lblH1.Font = CGraphicA.GetFont("Tahoma", 9.0f, FontStyle.Bold);
-            rActivation.Font = CGraphicA.GetFont(8.25f);
-            rConfirm.Font = CGraphicA.GetFont(8.25f);
+            rActivation.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
+            rConfirm.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 
             lblH1.ForeColor = Color.Black;
             lblDescr.ForeColor = Color.Gray;

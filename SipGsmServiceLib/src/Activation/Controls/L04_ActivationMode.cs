@@ -38,8 +38,8 @@ namespace SipGsmServiceLib.Activation.Controls
             SetLanguage();
 
             lblH1.Font = CGraphicA.GetFont("Tahoma", 9.0F, FontStyle.Bold);
-            rAuto.Font = CGraphicA.GetFont(8.25f);
-            rManual.Font = CGraphicA.GetFont(8.25f);
+            rAuto.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
+            rManual.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 
             lblH1.ForeColor = Color.Black;
             lblStageDescription1.ForeColor = Color.Black;

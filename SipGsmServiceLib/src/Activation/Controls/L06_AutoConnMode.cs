@@ -42,7 +42,7 @@ namespace SipGsmServiceLib.Activation.Controls
 		{
 			ORadioButton radio = new ORadioButton();
 			radio.Text = text;
-			radio.Font = CGraphicA.GetFont(8.25f);
+			radio.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 			radio.ButtonColor = CGraphicA.ColorBorder;
 			radio.ForeColor = CGraphicA.ColorFore;
 			radio.DisabledColor = Color.Gray;

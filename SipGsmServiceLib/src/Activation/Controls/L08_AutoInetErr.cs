@@ -25,8 +25,8 @@ namespace SipGsmServiceLib.Activation.Controls
 		    // These fonts and colours replace the ones set in the designer, including LinkColor,
 		    // so changing them in the designer has no effect.
 		    lblH1.Font = CGraphicA.GetFont("Tahoma", 9, FontStyle.Bold);
-		    lblReason.Font = CGraphicA.GetFont(8.25f);
-            lblInfo.Font = CGraphicA.GetFont(8.25f);
+		    lblReason.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
+            lblInfo.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 		    lblInfo.LinkClick += lblInfo_LinkClick;
 		    lblInfo.LinkColor = Color.Blue;
 		    lblH1.ForeColor = Color.Black;

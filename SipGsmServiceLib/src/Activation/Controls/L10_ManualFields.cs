@@ -43,7 +43,7 @@ namespace SipGsmServiceLib.Activation.Controls
 			lblInfo.BackColor = Color.White;
 			lblInfo.ForeColor = Color.Black;
 			lblInfo.LinkColor = Color.Blue;
-			lblInfo.Font = CGraphicA.GetFont(8.25f);
+			lblInfo.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 			lblInfo.Bounds = new Rectangle(8, 48, 360, 64);
 			lblInfo.Text = LangHash.Get(m_LangPref + "description", "Перейдите <a href=\"1\" title=\"Переход на страницу активации\">на сайт активации</a>, введите регистрационный номер и указанный ниже активационный код и сохраните полученный файл лицензии. Затем укажите этот файл.");
 			lblInfo.LinkClick += new OLabelHtml.LinkClickHandler(lblInfo_LinkClick);

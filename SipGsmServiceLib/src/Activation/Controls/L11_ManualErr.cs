@@ -32,7 +32,7 @@ namespace SipGsmServiceLib.Activation.Controls
 			SetLanguage();
 
 			lblH1.Font = CGraphicA.GetFont("Tahoma", 9, FontStyle.Bold);
-			lblInfo.Font = CGraphicA.GetFont(8.25f);
+			lblInfo.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 			lblInfo.LinkClick += new OLabelHtml.LinkClickHandler(lblInfo_LinkClick);
 			// Link clicks are forwarded to OnLinkClicked after the href is resolved in
 			// lblInfo_LinkClick.

@@ -94,7 +94,7 @@ namespace SipGsmServiceLib.Activation.Controls
 			// The fonts and colours set here replace the designer values, including the DarkBlue
 			// link colour.
 			lblH1.Font = CGraphicA.GetFont("Tahoma", 9f,FontStyle.Bold);
-			lblInfo.Font = CGraphicA.GetFont(8.25f);
+			lblInfo.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 			lblInfo.AutoHeight = false;
 			lblInfo.LinkClick += new OLabelHtml.LinkClickHandler(lblInfo_LinkClick);
 			lblInfo.LinkColor = Color.Blue;

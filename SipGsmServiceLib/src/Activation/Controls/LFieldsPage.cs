@@ -46,7 +46,7 @@ namespace SipGsmServiceLib.Activation.Controls
 			label.Text = caption;
 			OTextBox box = new OTextBox();
 			box.BorderColor = CGraphicA.ColorBorder;
-			box.Font = CGraphicA.GetFont(8.25f);
+			box.Font = CGraphicA.GetFont(CGraphicA.DefaultFontSize);
 			box.Bounds = new Rectangle(160, m_Top, 208, 20);
 			box.Parent = this;
 			m_Top += 28;
